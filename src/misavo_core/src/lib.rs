@@ -10,6 +10,7 @@ use std::sync::atomic::{AtomicPtr, Ordering};
 use std::sync::{Arc, Mutex};
 
 mod equipment;
+mod json;
 mod link;
 mod plans;
 mod protocols;
