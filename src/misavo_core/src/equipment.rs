@@ -5,12 +5,12 @@
 
 use crate::json::quote;
 use crate::protocols::equipment_public_name;
+use crate::recording::WorkoutMode;
 use crate::*;
 use std::sync::Mutex;
 
 wire_enum!(EquipmentRole { Power, Cadence, Speed, Incline, Distance, HeartRate, Footpod, Erg, Gearing, Controls });
 wire_enum!(DeviceInfoField { Manufacturer, Model, Firmware, Hardware, Software });
-wire_enum!(WorkoutMode { Running, Biking, MockSwim });
 
 record!(EquipmentDevice {
     id: String,
