@@ -3,7 +3,7 @@ using System.Threading;
 
 namespace uniffi.misavo {
 
-public interface IEquipmentLog {
+internal interface IEquipmentLog {
     void ConnectFailed(string id);
     void Connected(string id, string name, double now);
     void Connecting(string id, string name, double now);
@@ -56,12 +56,12 @@ internal class EquipmentLog : IEquipmentLog, IDisposable {
 
     protected void FreeRustArcPtr()
     {
-        _UniffiHelpers.RustCall(_status => _UniFFILib.uniffi_misavo_fn_free_equipmentlog(pointer, _status));
+        _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_free_equipmentlog(pointer, ref _status));
     }
 
     protected ulong CloneRustArcPtr()
     {
-        return _UniffiHelpers.RustCall(_status => _UniFFILib.uniffi_misavo_fn_clone_equipmentlog(pointer, _status));
+        return _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_clone_equipmentlog(pointer, ref _status));
     }
 
     /// <summary>
@@ -154,10 +154,10 @@ internal class EquipmentLog : IEquipmentLog, IDisposable {
 
     public void ConnectFailed(string id) =>
         CallWithPointer(thisPtr =>
-            _UniffiHelpers.RustCall(_status =>
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_connect_failed(
             thisPtr,
-            FfiConverterString.INSTANCE.Lower(id), _status)
+            FfiConverterString.INSTANCE.Lower(id), ref _status)
     ));
 
     /// <summary>
@@ -165,42 +165,42 @@ internal class EquipmentLog : IEquipmentLog, IDisposable {
     /// </summary>
     public void Connected(string id, string name, double now) =>
         CallWithPointer(thisPtr =>
-            _UniffiHelpers.RustCall(_status =>
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_connected(
             thisPtr,
             FfiConverterString.INSTANCE.Lower(id),
             FfiConverterOptionalString.INSTANCE.Lower(name),
-            FfiConverterDouble.INSTANCE.Lower(now), _status)
+            FfiConverterDouble.INSTANCE.Lower(now), ref _status)
     ));
 
     public void Connecting(string id, string name, double now) =>
         CallWithPointer(thisPtr =>
-            _UniffiHelpers.RustCall(_status =>
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_connecting(
             thisPtr,
             FfiConverterString.INSTANCE.Lower(id),
             FfiConverterOptionalString.INSTANCE.Lower(name),
-            FfiConverterDouble.INSTANCE.Lower(now), _status)
+            FfiConverterDouble.INSTANCE.Lower(now), ref _status)
     ));
 
     public void ControlResponse(string id, bool accepted, double now) =>
         CallWithPointer(thisPtr =>
-            _UniffiHelpers.RustCall(_status =>
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_control_response(
             thisPtr,
             FfiConverterString.INSTANCE.Lower(id),
             FfiConverterBoolean.INSTANCE.Lower(accepted),
-            FfiConverterDouble.INSTANCE.Lower(now), _status)
+            FfiConverterDouble.INSTANCE.Lower(now), ref _status)
     ));
 
     public void ControlSent(string id, EquipmentRole role, double now) =>
         CallWithPointer(thisPtr =>
-            _UniffiHelpers.RustCall(_status =>
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_control_sent(
             thisPtr,
             FfiConverterString.INSTANCE.Lower(id),
             FfiConverterTypeEquipmentRole.INSTANCE.Lower(role),
-            FfiConverterDouble.INSTANCE.Lower(now), _status)
+            FfiConverterDouble.INSTANCE.Lower(now), ref _status)
     ));
 
     /// <summary>
@@ -208,48 +208,48 @@ internal class EquipmentLog : IEquipmentLog, IDisposable {
     /// </summary>
     public EquipmentDevice? Device(string id) =>
         CallWithPointer(thisPtr =>
-            FfiConverterOptionalTypeEquipmentDevice.INSTANCE.Lift(_UniffiHelpers.RustCall(_status =>
+            FfiConverterOptionalTypeEquipmentDevice.INSTANCE.Lift(_UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_device(
             thisPtr,
-            FfiConverterString.INSTANCE.Lower(id), _status)
+            FfiConverterString.INSTANCE.Lower(id), ref _status)
     )));
 
     public void DeviceInfo(string id, DeviceInfoField field, byte[] value) =>
         CallWithPointer(thisPtr =>
-            _UniffiHelpers.RustCall(_status =>
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_device_info(
             thisPtr,
             FfiConverterString.INSTANCE.Lower(id),
             FfiConverterTypeDeviceInfoField.INSTANCE.Lower(field),
-            FfiConverterByteArray.INSTANCE.Lower(value), _status)
+            FfiConverterByteArray.INSTANCE.Lower(value), ref _status)
     ));
 
     public void Disconnected(string id, bool dropped, double now) =>
         CallWithPointer(thisPtr =>
-            _UniffiHelpers.RustCall(_status =>
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_disconnected(
             thisPtr,
             FfiConverterString.INSTANCE.Lower(id),
             FfiConverterBoolean.INSTANCE.Lower(dropped),
-            FfiConverterDouble.INSTANCE.Lower(now), _status)
+            FfiConverterDouble.INSTANCE.Lower(now), ref _status)
     ));
 
     public void EndWorkout(double now) =>
         CallWithPointer(thisPtr =>
-            _UniffiHelpers.RustCall(_status =>
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_end_workout(
             thisPtr,
-            FfiConverterDouble.INSTANCE.Lower(now), _status)
+            FfiConverterDouble.INSTANCE.Lower(now), ref _status)
     ));
 
     public void Reading(string id, EquipmentRole role, double now) =>
         CallWithPointer(thisPtr =>
-            _UniffiHelpers.RustCall(_status =>
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_reading(
             thisPtr,
             FfiConverterString.INSTANCE.Lower(id),
             FfiConverterTypeEquipmentRole.INSTANCE.Lower(role),
-            FfiConverterDouble.INSTANCE.Lower(now), _status)
+            FfiConverterDouble.INSTANCE.Lower(now), ref _status)
     ));
 
     /// <summary>
@@ -257,37 +257,37 @@ internal class EquipmentLog : IEquipmentLog, IDisposable {
     /// </summary>
     public string? ReportJson(EquipmentVerdict[] verdicts, EquipmentContext context) =>
         CallWithPointer(thisPtr =>
-            FfiConverterOptionalString.INSTANCE.Lift(_UniffiHelpers.RustCall(_status =>
+            FfiConverterOptionalString.INSTANCE.Lift(_UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_report_json(
             thisPtr,
             FfiConverterSequenceTypeEquipmentVerdict.INSTANCE.Lower(verdicts),
-            FfiConverterTypeEquipmentContext.INSTANCE.Lower(context), _status)
+            FfiConverterTypeEquipmentContext.INSTANCE.Lower(context), ref _status)
     )));
 
     public void Services(string id, string[] uuids) =>
         CallWithPointer(thisPtr =>
-            _UniffiHelpers.RustCall(_status =>
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_services(
             thisPtr,
             FfiConverterString.INSTANCE.Lower(id),
-            FfiConverterSequenceString.INSTANCE.Lower(uuids), _status)
+            FfiConverterSequenceString.INSTANCE.Lower(uuids), ref _status)
     ));
 
     public void StartWorkout(string workoutId, WorkoutMode mode, double now) =>
         CallWithPointer(thisPtr =>
-            _UniffiHelpers.RustCall(_status =>
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_start_workout(
             thisPtr,
             FfiConverterString.INSTANCE.Lower(workoutId),
             FfiConverterTypeWorkoutMode.INSTANCE.Lower(mode),
-            FfiConverterDouble.INSTANCE.Lower(now), _status)
+            FfiConverterDouble.INSTANCE.Lower(now), ref _status)
     ));
 
     public EquipmentDevice[] WorkoutDevices() =>
         CallWithPointer(thisPtr =>
-            FfiConverterSequenceTypeEquipmentDevice.INSTANCE.Lift(_UniffiHelpers.RustCall(_status =>
+            FfiConverterSequenceTypeEquipmentDevice.INSTANCE.Lift(_UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_equipmentlog_workout_devices(
-            thisPtr, _status)
+            thisPtr, ref _status)
     )));
 
 }

@@ -3,7 +3,7 @@ using System.Threading;
 
 namespace uniffi.misavo {
 
-public interface ILandscapeTravel {
+internal interface ILandscapeTravel {
     void Reset();
     Travel Update(TravelInput input);
 }
@@ -36,12 +36,12 @@ internal class LandscapeTravel : ILandscapeTravel, IDisposable {
 
     protected void FreeRustArcPtr()
     {
-        _UniffiHelpers.RustCall(_status => _UniFFILib.uniffi_misavo_fn_free_landscapetravel(pointer, _status));
+        _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_free_landscapetravel(pointer, ref _status));
     }
 
     protected ulong CloneRustArcPtr()
     {
-        return _UniffiHelpers.RustCall(_status => _UniFFILib.uniffi_misavo_fn_clone_landscapetravel(pointer, _status));
+        return _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_clone_landscapetravel(pointer, ref _status));
     }
 
     public void Destroy()
@@ -124,17 +124,17 @@ internal class LandscapeTravel : ILandscapeTravel, IDisposable {
 
     public void Reset() =>
         CallWithPointer(thisPtr =>
-            _UniffiHelpers.RustCall(_status =>
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_landscapetravel_reset(
-            thisPtr, _status)
+            thisPtr, ref _status)
     ));
 
     public Travel Update(TravelInput input) =>
         CallWithPointer(thisPtr =>
-            FfiConverterTypeTravel.INSTANCE.Lift(_UniffiHelpers.RustCall(_status =>
+            FfiConverterTypeTravel.INSTANCE.Lift(_UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         _UniFFILib.uniffi_misavo_fn_method_landscapetravel_update(
             thisPtr,
-            FfiConverterTypeTravelInput.INSTANCE.Lower(input), _status)
+            FfiConverterTypeTravelInput.INSTANCE.Lower(input), ref _status)
     )));
 
 }

@@ -298,6 +298,7 @@ class FfiConverterTypeFtpTest: FfiConverterRustBuffer<FtpTest> {
 /// <summary>
 /// The wire codes run from Error = 1 to Trace = 5, in the order declared here. The native side must
 /// use the same numbering.
+/// Ordered from most to least severe, so a lower value is more serious.
 /// </summary>
 public enum LogLevel {
     Error,
@@ -628,6 +629,8 @@ class FfiConverterTypeUsagePanel: FfiConverterRustBuffer<UsagePanel> {
 
 /// <summary>
 /// The wire codes run from Running = 1 to MockSwim = 3.
+/// The order of each enum here must match the native definition, as values cross the boundary by
+/// position.
 /// </summary>
 public enum WorkoutMode {
     Running,
@@ -652,6 +655,7 @@ class FfiConverterTypeWorkoutMode: FfiConverterRustBuffer<WorkoutMode> {
     }
 
     public override int AllocationSize(WorkoutMode value) {
+        // Every mode is written as a 4-byte int.
         return 4;
     }
 
@@ -982,7 +986,7 @@ class FfiConverterSequenceString: FfiConverterRustBuffer<string[]> {
         // item.
         stream.WriteInt(value.Length);
         Action<string, BigEndianStream> writerFn = FfiConverterString.INSTANCE.Write;
-        value.ForEach(item => writerFn(item, stream));
+        Array.ForEach(value, item => writerFn(item, stream));
     }
 }
 

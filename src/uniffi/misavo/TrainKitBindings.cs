@@ -60,7 +60,7 @@ internal class FfiConverterSequenceTypeWorkoutPlan: FfiConverterRustBuffer<Worko
         Action<WorkoutPlan, BigEndianStream> writeItem = FfiConverterTypeWorkoutPlan.INSTANCE.Write;
         // Items are written in array order right after the count, matching the order Read fills
         // the result.
-        value.ForEach(item => writeItem(item, stream));
+        Array.ForEach(value, item => writeItem(item, stream));
     }
 }
 
@@ -99,7 +99,7 @@ internal class FfiConverterSequenceTypeEquipmentDevice: FfiConverterRustBuffer<E
         }
         stream.WriteInt(value.Length);
         Action<EquipmentDevice, BigEndianStream> writeItem = FfiConverterTypeEquipmentDevice.INSTANCE.Write;
-        value.ForEach(item => writeItem(item, stream));
+        Array.ForEach(value, item => writeItem(item, stream));
     }
 }
 
@@ -137,7 +137,7 @@ internal class FfiConverterSequenceTypeEquipmentVerdict: FfiConverterRustBuffer<
         }
         stream.WriteInt(value.Length);
         Action<EquipmentVerdict, BigEndianStream> writeItem = FfiConverterTypeEquipmentVerdict.INSTANCE.Write;
-        value.ForEach(item => writeItem(item, stream));
+        Array.ForEach(value, item => writeItem(item, stream));
     }
 }
 
@@ -175,7 +175,7 @@ internal class FfiConverterSequenceTypePlanStep: FfiConverterRustBuffer<PlanStep
         }
         stream.WriteInt(value.Length);
         Action<PlanStep, BigEndianStream> writeItem = FfiConverterTypePlanStep.INSTANCE.Write;
-        value.ForEach(item => writeItem(item, stream));
+        Array.ForEach(value, item => writeItem(item, stream));
     }
 }
 
@@ -213,7 +213,7 @@ internal class FfiConverterSequenceTypeTerritoryRider: FfiConverterRustBuffer<Te
         }
         stream.WriteInt(value.Length);
         Action<TerritoryRider, BigEndianStream> writeItem = FfiConverterTypeTerritoryRider.INSTANCE.Write;
-        value.ForEach(item => writeItem(item, stream));
+        Array.ForEach(value, item => writeItem(item, stream));
     }
 }
 
@@ -254,7 +254,7 @@ internal class FfiConverterSequenceTypeWorkoutSample: FfiConverterRustBuffer<Wor
         }
         stream.WriteInt(value.Length);
         Action<WorkoutSample, BigEndianStream> writeItem = FfiConverterTypeWorkoutSample.INSTANCE.Write;
-        value.ForEach(item => writeItem(item, stream));
+        Array.ForEach(value, item => writeItem(item, stream));
     }
 }
 
@@ -292,6 +292,6 @@ internal class FfiConverterSequenceTypeEquipmentRole: FfiConverterRustBuffer<Equ
         }
         stream.WriteInt(value.Length);
         Action<EquipmentRole, BigEndianStream> writeItem = FfiConverterTypeEquipmentRole.INSTANCE.Write;
-        value.ForEach(item => writeItem(item, stream));
+        Array.ForEach(value, item => writeItem(item, stream));
     }
 }

@@ -5,7 +5,33 @@ using System.Diagnostics.CodeAnalysis;
 namespace uniffi.misavo;
 
 static partial class _UniFFILib {
-    
+    /// <summary>
+    /// Runs once, before any member of this class is first used, so every native call below happens
+    /// after these checks. The order matters: the contract version is confirmed before the
+    /// checksums, and both run before the log callback is handed to the library. If either check
+    /// throws, the type initializer fails and no native entry point can be reached.
+    /// </summary>
+    static _UniFFILib() {
+        uniffiCheckContractApiVersion();
+        uniffiCheckApiChecksums();
+        // Registers the log sink only after the checks pass, so the native side is never given a
+        // callback vtable from a binding whose layout does not match.
+        UniffiCallbackInterfaceLogSink.Register();
+    }
+
+    /// <summary>
+    /// Runs before the bindings are used: the generated glue and the native library must share
+    /// contract version 30, otherwise argument layouts and status handling could disagree and calls
+    /// would corrupt memory instead of failing cleanly.
+    /// </summary>
+    static void uniffiCheckContractApiVersion() {
+        var scaffoldingContractVersion = ffi_misavo_uniffi_contract_version();
+        // Any mismatch, higher or lower, throws; there is no range of accepted versions.
+        if (30 != scaffoldingContractVersion) {
+            throw new UniffiContractVersionException($"uniffi.misavo: uniffi bindings expected version `30`, library returned `{scaffoldingContractVersion}`");
+        }
+    }
+
     /// <summary>
     /// Compares every per-function checksum the native library reports against the constant these
     /// bindings expect, and throws on the first mismatch. Each checksum stands for the signature of

@@ -529,6 +529,9 @@ namespace uniffi.misavo {
         /// handle to the same object, and each handle obtained from clone or a constructor has to
         /// be passed to the matching free exactly once. Freeing twice, or calling a method after
         /// the last free, touches released memory.
+        /// Each object handle is an opaque ulong owned by the native side. A clone returns a new handle
+        /// that counts as a separate owner and must be freed on its own. Passing a handle after its
+        /// free, or freeing it twice, is not guarded on this side.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial UInt64 uniffi_misavo_fn_clone_distancetracker(
@@ -538,6 +541,8 @@ namespace uniffi.misavo {
         /// <summary>
         /// Free releases one handle. When an error is reported through _uniffi_out_err, the handle
         /// should still be treated as consumed.
+        /// Frees one handle. It must be called exactly once for each handle returned by the constructor
+        /// or by a clone.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial void uniffi_misavo_fn_free_distancetracker(
@@ -549,6 +554,9 @@ namespace uniffi.misavo {
         /// rather than by its return value. The status has to be checked after each call. On error
         /// the return value means nothing, and any error buffer inside the status belongs to the
         /// caller and must be freed.
+        /// The ref status argument carries any native error or panic back to the caller. It has to be
+        /// checked after every call, because the return value is not meaningful when the status reports
+        /// a failure.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial UInt64 uniffi_misavo_fn_constructor_distancetracker_new(
@@ -1085,16 +1093,29 @@ namespace uniffi.misavo {
             UInt64 ptr,
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// Each object crosses the boundary as an opaque 64-bit handle. Clone returns a second handle
+        /// to the same Rust object, and every handle it returns must later go to the matching free
+        /// exactly once.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial UInt64 uniffi_misavo_fn_clone_powersmoother(
             UInt64 handle,
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// Frees one handle. After this call that handle must not be passed to any other entry point,
+        /// including clone.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial void uniffi_misavo_fn_free_powersmoother(
             UInt64 handle,
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// Every entry point reports failure through the ref status rather than its return value. Check
+        /// the status first, since on error the return value carries no meaning.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial UInt64 uniffi_misavo_fn_constructor_powersmoother_new(
             ref UniffiRustCallStatus _uniffi_out_err
@@ -1102,6 +1123,8 @@ namespace uniffi.misavo {
         /// <summary>
         /// The now values passed to add and watts should rise on one clock, because the smoother
         /// relates samples to time.
+        /// The now argument is shared with watts, so both calls must use the same clock and units for
+        /// the smoothing to be consistent.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial void uniffi_misavo_fn_method_powersmoother_add(
@@ -1114,6 +1137,10 @@ namespace uniffi.misavo {
             UInt64 ptr,
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// Returns a smoothed reading that depends on now, so the result can change between calls even
+        /// when no samples are added.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial double uniffi_misavo_fn_method_powersmoother_watts(
             UInt64 ptr,
@@ -1133,6 +1160,8 @@ namespace uniffi.misavo {
         /// <summary>
         /// width and height are unsigned 32-bit. A negative managed value wraps to a very large
         /// value rather than being rejected here.
+        /// Width and height are unsigned, so a negative size cannot reach Rust. Any other limit on them
+        /// is enforced in Rust and reported through the status.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial UInt64 uniffi_misavo_fn_constructor_territorygame_new(
@@ -1141,6 +1170,9 @@ namespace uniffi.misavo {
         );
         /// <summary>
         /// Load consumes a serialized snapshot in the form that snapshot returns.
+        /// Passing a RustBuffer by value hands its bytes to Rust, so the caller must not free or reuse
+        /// that buffer afterwards. The snapshot must come from the serialized form that the Rust side
+        /// expects.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial void uniffi_misavo_fn_method_territorygame_load(
@@ -1148,11 +1180,19 @@ namespace uniffi.misavo {
             RustBuffer snapshot,
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// The returned buffer is owned by the caller once it has been read. It can be fed back to load
+        /// to restore the same game state.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial RustBuffer uniffi_misavo_fn_method_territorygame_snapshot(
             UInt64 ptr,
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// Both directions move ownership: the input buffer passes to Rust, and the result buffer
+        /// passes back to the caller.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial RustBuffer uniffi_misavo_fn_method_territorygame_step(
             UInt64 ptr,
@@ -1191,6 +1231,7 @@ namespace uniffi.misavo {
         /// <summary>
         /// Three unsigned frame counters for one minute. over20ms and over33ms count frames slower
         /// than 20 ms and 33 ms.
+        /// The three counts are unsigned 32-bit values for a single interval.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial void uniffi_misavo_fn_method_usagelog_landscape_minute(
@@ -1203,12 +1244,20 @@ namespace uniffi.misavo {
             UInt64 ptr,
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// The JSON travels as a UTF-8 RustBuffer. Malformed input is reported through the call status,
+        /// not by a return value.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial void uniffi_misavo_fn_method_usagelog_merge_json(
             UInt64 ptr,
             RustBuffer json,
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// Booleans are lowered to sbyte. Pass only 0 or 1, because other values make the Rust side
+        /// report an error in the call status.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial void uniffi_misavo_fn_method_usagelog_onboarding(
             UInt64 ptr,
@@ -1227,6 +1276,9 @@ namespace uniffi.misavo {
             RustBuffer panel, double seconds,
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// Returns a buffer owned by the caller. The context string is consumed by the call.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial RustBuffer uniffi_misavo_fn_method_usagelog_pending_json(
             UInt64 ptr,
@@ -1242,6 +1294,7 @@ namespace uniffi.misavo {
         /// <summary>
         /// code and seconds are serialized values, so either can be absent, and ok is an sbyte
         /// boolean.
+        /// The code and seconds buffers are both moved into Rust, even when ok is 0.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial void uniffi_misavo_fn_method_usagelog_push_result(
@@ -1258,6 +1311,7 @@ namespace uniffi.misavo {
         /// <summary>
         /// plan and stepChime are sbyte booleans that sit between a string and a double. Their
         /// order matters.
+        /// Plan and stepChime are booleans lowered to sbyte.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial void uniffi_misavo_fn_method_usagelog_workout_ended(
@@ -1280,6 +1334,8 @@ namespace uniffi.misavo {
         /// Each decoder takes the raw notification bytes wrapped in a RustBuffer that the call
         /// consumes. The decoded record comes back in a buffer owned by the caller. Malformed input
         /// is reported through the call status and not as an empty record.
+        /// The raw characteristic bytes go to Rust, which returns the decoded reading as a serialized
+        /// RustBuffer. That result must be lifted and then freed by the caller.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial RustBuffer uniffi_misavo_fn_func_decode_control_response(
@@ -1316,12 +1372,16 @@ namespace uniffi.misavo {
             RustBuffer bytes,
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// Takes no input. The returned buffer holds the encoded command bytes, owned by the caller.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial RustBuffer uniffi_misavo_fn_func_encode_request_control(
             ref UniffiRustCallStatus _uniffi_out_err
         );
         /// <summary>
         /// gradePercent is a double in percent, so 5.0 means 5 %.
+        /// The grade is sent as a double. Rounding or range limits are applied in Rust during encoding.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial RustBuffer uniffi_misavo_fn_func_encode_set_simulation(
@@ -1330,6 +1390,7 @@ namespace uniffi.misavo {
         );
         /// <summary>
         /// watts is a signed 32-bit value. Range limits, if any, live in the encoder.
+        /// Watts is a signed 32-bit value, so any range check happens in Rust.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial RustBuffer uniffi_misavo_fn_func_encode_set_target_power(
@@ -1343,12 +1404,18 @@ namespace uniffi.misavo {
         /// <summary>
         /// showAll is an sbyte boolean. advertisedServices is a serialized sequence consumed by the
         /// call.
+        /// Booleans cross the boundary as sbyte, not bool, because the native side passes a single
+        /// signed byte; only that byte shape round-trips through these signatures.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial sbyte uniffi_misavo_fn_func_device_accepted(
             RustBuffer name, RustBuffer advertisedServices, sbyte showAll,
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// Every function takes a trailing status by ref; the caller must inspect it after each call,
+        /// because errors and panics are reported there instead of through the return value.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial RustBuffer uniffi_misavo_fn_func_equipment_public_name(
             RustBuffer name,
@@ -1366,6 +1433,10 @@ namespace uniffi.misavo {
         internal static partial byte uniffi_misavo_fn_func_virtual_gear_default(
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// Gear is a byte; valid values are bounded by what virtual_gear_count reports, and the speed
+        /// argument is in metres per second.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial double uniffi_misavo_fn_func_virtual_gear_grade(
             byte gear, double trainerSpeedMps,
@@ -1388,6 +1459,8 @@ namespace uniffi.misavo {
         /// <summary>
         /// sink is a handle to a managed log sink object. maxLevel is a serialized string. The
         /// vtable has to be registered before this call so the native side can invoke the sink.
+        /// The sink is passed as a ulong handle rather than a delegate, so whatever object it refers to
+        /// on the managed side has to stay registered for as long as the core may log through it.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial void uniffi_misavo_fn_func_set_log_sink(
@@ -1400,6 +1473,7 @@ namespace uniffi.misavo {
         );
         /// <summary>
         /// seconds is a signed 64-bit value.
+        /// Takes a signed 64-bit count, so negative second values reach the core unchanged.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial RustBuffer uniffi_misavo_fn_func_format_clock(
@@ -1419,6 +1493,8 @@ namespace uniffi.misavo {
         /// <summary>
         /// previous and pressed are 32-bit button masks. Both are compared, so the caller must pass
         /// the mask from the earlier notification as previous.
+        /// Both button states are passed as uint bit sets; comparing previous with pressed lets the
+        /// core react to a press edge rather than to a held button.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial sbyte uniffi_misavo_fn_func_zwift_ride_autopilot_pressed(
@@ -1431,6 +1507,8 @@ namespace uniffi.misavo {
         );
         /// <summary>
         /// bothControllers is an sbyte boolean, and the sbyte result holds a signed value.
+        /// Returns an sbyte rather than a boolean, so the result can carry a direction and not just yes
+        /// or no.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial sbyte uniffi_misavo_fn_func_zwift_ride_shift(
@@ -1454,6 +1532,8 @@ namespace uniffi.misavo {
         /// <summary>
         /// Copies managed bytes into a new native buffer. The managed memory described by
         /// ForeignBytes only has to stay pinned for the duration of this call.
+        /// Copies managed bytes into a native-owned buffer, so the ForeignBytes memory only has to stay
+        /// pinned for the duration of this call.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial RustBuffer ffi_misavo_rustbuffer_from_bytes(
@@ -1463,6 +1543,9 @@ namespace uniffi.misavo {
         /// <summary>
         /// Releases a buffer that the native side returned or allocated. Freeing a buffer that was
         /// already passed as an argument frees it a second time.
+        /// Every RustBuffer handed back by a call is owned by the caller on the managed side and must
+        /// be released here exactly once; passing a buffer as an argument instead transfers its
+        /// ownership to the native call.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial void ffi_misavo_rustbuffer_free(
@@ -1472,6 +1555,8 @@ namespace uniffi.misavo {
         /// <summary>
         /// Grows a buffer by at least additional bytes. The returned buffer replaces the one passed
         /// in, and the old value must not be used afterwards.
+        /// Returns a new buffer value; the one passed in is consumed and must not be used or freed
+        /// afterwards.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial RustBuffer ffi_misavo_rustbuffer_reserve(
@@ -1482,6 +1567,9 @@ namespace uniffi.misavo {
         /// Complete reads the result of a finished future of the matching type. It should only be
         /// called after poll has signalled readiness, and the handle still needs its free
         /// afterwards.
+        /// The rust_future_complete family reads the result of a finished async call by handle; the
+        /// suffix must match the declared return type of the call that produced the handle, or the bits
+        /// are reinterpreted as the wrong type.
         /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial byte ffi_misavo_rust_future_complete_u8(
@@ -1533,6 +1621,10 @@ namespace uniffi.misavo {
             UInt64 handle,
             ref UniffiRustCallStatus _uniffi_out_err
         );
+        /// <summary>
+        /// As with synchronous calls, a buffer obtained from a completed future belongs to the caller
+        /// and needs ffi_misavo_rustbuffer_free.
+        /// </summary>
         [LibraryImport("misavo_core"), UnmanagedCallConv(CallConvs = new[] { typeof(CallConvCdecl) })]
         internal static partial RustBuffer ffi_misavo_rust_future_complete_rust_buffer(
             UInt64 handle,

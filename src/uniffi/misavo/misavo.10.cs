@@ -9,10 +9,6 @@ internal interface CallStatusErrorHandler<E> where E : Exception
     E Lift(RustBuffer error_buf);
 }
 
-internal enum DeviceInfoField { Manufacturer, Model, Firmware, Hardware, Software }
-
-internal enum EquipmentRole { Power, Cadence, Speed, Incline, Distance, HeartRate, Footpod, Erg, Gearing, Controls }
-
 /// <summary>
 /// Layout must match the native side field for field, length before data, since it crosses the
 /// boundary as raw memory.
@@ -23,8 +19,6 @@ internal struct ForeignBytes
     public nint data;
 }
 
-internal enum FtpTest { Ramp, TwentyMinute }
-
 internal interface IDistanceTracker
 {
     void EndWorkout();
@@ -34,30 +28,6 @@ internal interface IDistanceTracker
     /// machineMeters is null when the equipment reports no distance of its own.
     /// </summary>
     DistanceReading Track(double now, double speedMps, double? machineMeters);
-}
-
-internal interface IEquipmentLog
-{
-    void ConnectFailed(string id);
-    void Connected(string id, string name, double now);
-    void Connecting(string id, string name, double now);
-    void ControlResponse(string id, bool accepted, double now);
-    void ControlSent(string id, EquipmentRole role, double now);
-    EquipmentDevice Device(string id);
-    void DeviceInfo(string id, DeviceInfoField @field, byte[] value);
-    void Disconnected(string id, bool dropped, double now);
-    void EndWorkout(double now);
-    void Reading(string id, EquipmentRole role, double now);
-    string ReportJson(EquipmentVerdict[] verdicts, EquipmentContext context);
-    void Services(string id, string[] uuids);
-    void StartWorkout(string workoutId, WorkoutMode mode, double now);
-    EquipmentDevice[] WorkoutDevices();
-}
-
-internal interface ILandscapeTravel
-{
-    void Reset();
-    Travel Update(TravelInput input);
 }
 
 internal interface ILinkSupervisor
@@ -130,7 +100,7 @@ internal interface IUsageLog
     void Onboarding(string furthest, bool finished);
     void Overlay(bool on);
     void PanelOpen(UsagePanel panel, double seconds);
-    string PendingJson(UsageContext context);
+    string? PendingJson(UsageContext context);
     void Problem(string target, bool error);
     void PushResult(bool ok, string code, double? seconds);
     void Updated(string from, string to, bool ok);
@@ -139,49 +109,7 @@ internal interface IUsageLog
     void WorkoutStarted();
 }
 
-internal interface IWorkoutPlan
-{
-    void Begin(double engineSeconds, double distanceMeters);
-    PlanCursor Cursor(double engineSeconds, double distanceMeters);
-    FtpTest? FtpTest();
-    bool HideClock();
-    string Name();
-    PlanSport Sport();
-    PlanStep[] Steps();
-    double TotalDuration();
-    bool UsesErg();
-}
-
-internal interface IWorkoutRecording
-{
-    void Append(SampleInput input);
-    FtpEstimate FtpEstimate();
-    bool IsEmpty();
-    WorkoutMode Mode();
-    WorkoutPushPayload Payload();
-    void SetFtpTest(FtpTest? test);
-    void SetNote(string note);
-    string Tcx();
-}
-
-/// <summary>
-/// Ordered from most to least severe, so a lower value is more serious.
-/// </summary>
-internal enum LogLevel { Error, Warn, Info, Debug, Trace }
-
 internal interface LogSink
 {
     void Log(LogLevel level, string target, string message);
 }
-
-internal enum PlanSport { Bike, Run }
-
-internal enum UsageOutcome { Pushed, Trashed, Unpushed }
-
-internal enum UsagePanel { Landscape, Territory, WebPage, Whiteboard, Countdown, Stopwatch, Other }
-
-/// <summary>
-/// The order of each enum here must match the native definition, as values cross the boundary by
-/// position.
-/// </summary>
-internal enum WorkoutMode { Running, Biking, MockSwim }

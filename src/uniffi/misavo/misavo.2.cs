@@ -4,6 +4,186 @@ using System;
 using System.Threading;
 
 /// <summary>
+/// Same reference counting as PlanErgDriver below: the wrapper's own reference is the initial 1,
+/// and each call in progress adds one.
+/// </summary>
+internal class LinkSupervisor: ILinkSupervisor, IDisposable {
+    protected ulong pointer;
+
+    private int _wasDestroyed = 0;
+    private long _callCounter = 1;
+
+    public LinkSupervisor(ulong pointer) {
+        this.pointer = pointer;
+    }
+
+    ~LinkSupervisor() {
+        Destroy();
+    }
+
+    public LinkSupervisor(): this(_UniffiHelpers.RustCall((ref UniffiRustCallStatus status) => _UniFFILib.uniffi_misavo_fn_constructor_linksupervisor_new(ref status))) {
+    }
+
+    protected void FreeRustArcPtr() {
+        _UniffiHelpers.RustCall((ref UniffiRustCallStatus status) =>
+        {
+            _UniFFILib.uniffi_misavo_fn_free_linksupervisor(this.pointer, ref status);
+        });
+    }
+
+    protected ulong CloneRustArcPtr() {
+        return _UniffiHelpers.RustCall((ref UniffiRustCallStatus status) => _UniFFILib.uniffi_misavo_fn_clone_linksupervisor(this.pointer, ref status));
+    }
+
+    public void Destroy() {
+        // Only allow a single call to this method.
+        if (Interlocked.CompareExchange(ref _wasDestroyed, 1, 0) == 0) {
+            // This decrement always matches the initial count of 1 given at creation time.
+            if (Interlocked.Decrement(ref _callCounter) == 0) {
+                FreeRustArcPtr();
+            }
+        }
+    }
+
+    public void Dispose() {
+        Destroy();
+        GC.SuppressFinalize(this);
+    }
+
+    void IncrementCallCounter() {
+        // Increment and check the counter in a loop
+        // This allows us to never go back to 0
+        while (true) {
+            long oldCount = Interlocked.Read(ref _callCounter);
+            if (oldCount == 0) {
+                throw new ObjectDisposedException($"'{GetType().Name}' object has already been destroyed");
+            }
+            if (oldCount == Int64.MaxValue) {
+                throw new OverflowException($"'{GetType().Name}' call counter would overflow");
+            }
+            // If the counter was not incremented in another thread, break this loop
+            if (Interlocked.CompareExchange(ref _callCounter, oldCount + 1, oldCount) == oldCount) {
+                break;
+            }
+        }
+    }
+
+    void DecrementCallCounter() {
+        if (Interlocked.Decrement(ref _callCounter) == 0) {
+            FreeRustArcPtr();
+        }
+    }
+
+    internal void CallWithPointer(Action<ulong> action) {
+        IncrementCallCounter();
+        try {
+            action(this.CloneRustArcPtr());
+        }
+        finally {
+            DecrementCallCounter();
+        }
+    }
+
+    internal T CallWithPointer<T>(Func<ulong, T> func) {
+        IncrementCallCounter();
+        try {
+            return func(this.CloneRustArcPtr());
+        }
+        finally {
+            DecrementCallCounter();
+        }
+    }
+
+    public void Cancel(string @id) {
+        CallWithPointer(thisPtr => {
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_method_linksupervisor_cancel(
+                thisPtr,
+                FfiConverterString.INSTANCE.Lower(@id),
+                ref _status));
+        });
+    }
+
+    public double? ConnectFailed(string @id, double @now) {
+        return CallWithPointer(thisPtr => FfiConverterOptionalDouble.INSTANCE.Lift(
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_method_linksupervisor_connect_failed(
+                thisPtr,
+                FfiConverterString.INSTANCE.Lower(@id),FfiConverterDouble.INSTANCE.Lower(@now),
+                ref _status)
+        )));
+    }
+
+    public string[] Expired(double @now) {
+        return CallWithPointer(thisPtr => FfiConverterSequenceString.INSTANCE.Lift(
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_method_linksupervisor_expired(
+                thisPtr,
+                FfiConverterDouble.INSTANCE.Lower(@now),
+                ref _status)
+        )));
+    }
+
+    public bool IsWaiting(string @id) {
+        return CallWithPointer(thisPtr => FfiConverterBoolean.INSTANCE.Lift(
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_method_linksupervisor_is_waiting(
+                thisPtr,
+                FfiConverterString.INSTANCE.Lower(@id),
+                ref _status)
+        )));
+    }
+
+    public bool LinkLost(string @id, bool @dropped, bool @workoutActive, double @now) {
+        return CallWithPointer(thisPtr => FfiConverterBoolean.INSTANCE.Lift(
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_method_linksupervisor_link_lost(
+                thisPtr,
+                FfiConverterString.INSTANCE.Lower(@id),FfiConverterBoolean.INSTANCE.Lower(@dropped),FfiConverterBoolean.INSTANCE.Lower(@workoutActive),FfiConverterDouble.INSTANCE.Lower(@now),
+                ref _status)
+        )));
+    }
+
+    public double? LinkUp(string @id, double @now) {
+        return CallWithPointer(thisPtr => FfiConverterOptionalDouble.INSTANCE.Lift(
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_method_linksupervisor_link_up(
+                thisPtr,
+                FfiConverterString.INSTANCE.Lower(@id),FfiConverterDouble.INSTANCE.Lower(@now),
+                ref _status)
+        )));
+    }
+
+    public bool TakeResumeManualErg() {
+        return CallWithPointer(thisPtr => FfiConverterBoolean.INSTANCE.Lift(
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_method_linksupervisor_take_resume_manual_erg(
+                thisPtr,
+                ref _status)
+        )));
+    }
+
+    public void TrainerLost(bool @dropped, bool @workoutActive, bool @ergEngaged, bool @planRunning) {
+        CallWithPointer(thisPtr => {
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_method_linksupervisor_trainer_lost(
+                thisPtr,
+                FfiConverterBoolean.INSTANCE.Lower(@dropped),FfiConverterBoolean.INSTANCE.Lower(@workoutActive),FfiConverterBoolean.INSTANCE.Lower(@ergEngaged),FfiConverterBoolean.INSTANCE.Lower(@planRunning),
+                ref _status));
+        });
+    }
+
+    public bool WorkoutShouldEnd(uint @liveLinks) {
+        return CallWithPointer(thisPtr => FfiConverterBoolean.INSTANCE.Lift(
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_method_linksupervisor_workout_should_end(
+                thisPtr,
+                FfiConverterUInt32.INSTANCE.Lower(@liveLinks),
+                ref _status)
+        )));
+    }
+
+    public void WorkoutStopped() {
+        CallWithPointer(thisPtr => {
+            _UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) => _UniFFILib.uniffi_misavo_fn_method_linksupervisor_workout_stopped(
+                thisPtr,
+                ref _status));
+        });
+    }
+}
+
+/// <summary>
 /// Wraps one native object through an opaque pointer. _callCounter holds the wrapper's own
 /// reference, which is the initial 1, plus one for every call in progress. The native object is
 /// freed only after Destroy has run and no call is still using the pointer.
@@ -530,6 +710,9 @@ internal class TerritoryGame: ITerritoryGame, IDisposable {
 
     ~TerritoryGame() {
         Destroy();
+    }
+
+    public TerritoryGame(uint @width, uint @height): this(_UniffiHelpers.RustCall((ref UniffiRustCallStatus status) => _UniFFILib.uniffi_misavo_fn_constructor_territorygame_new(FfiConverterUInt32.INSTANCE.Lower(@width), FfiConverterUInt32.INSTANCE.Lower(@height), ref status))) {
     }
 
     protected void FreeRustArcPtr() {

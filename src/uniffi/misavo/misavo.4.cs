@@ -5,7 +5,7 @@ using System.Threading;
 namespace uniffi.misavo;
 
 using System.Runtime.CompilerServices;
-public interface IWorkoutPlan
+internal interface IWorkoutPlan
 {
 
     void Begin(double engineSeconds, double distanceMeters);
@@ -313,39 +313,7 @@ class FfiConverterTypeWorkoutPlan: FfiConverter<WorkoutPlan, ulong> {
 
 
 
-public enum WorkoutMode {
-  ERG
-}
-
-class FfiConverterTypeWorkoutMode: FfiConverterRustBuffer<WorkoutMode> {
-    public static FfiConverterTypeWorkoutMode INSTANCE = new FfiConverterTypeWorkoutMode();
-
-    public override WorkoutMode Read(BigEndianStream stream) {
-        var value = stream.ReadInt();
-        switch (value) {
-            // ERG travels as 1, not 0. Any other integer read from the stream throws
-            // InternalException.
-            case 1:
-            return WorkoutMode.ERG;
-            default:
-            throw new InternalException(String.Format("invalid enum value '{0}' in FfiConverterTypeWorkoutMode.Read()", value));
-        }
-    }
-
-    public override int AllocationSize(WorkoutMode value) {
-        // Every mode is written as a 4-byte int.
-        return 4;
-    }
-
-    public override void Write(WorkoutMode value, BigEndianStream stream) {
-        switch (value) {
-            case WorkoutMode.ERG:
-            stream.WriteInt(1);
-            break;
-        }
-    }
-}
-public interface IWorkoutRecording
+internal interface IWorkoutRecording
 {
 
     void Append(SampleInput input);
@@ -560,15 +528,14 @@ internal class WorkoutRecording: IWorkoutRecording, IDisposable
     /// <summary>
     /// Built with plain RustCall, so no typed error is lifted here, unlike FromJson and FromZwo.
     /// </summary>
-    public static WorkoutRecording New(WorkoutMode mode, double startedAt, int utcOffsetSeconds, string workoutId) {
-        return new WorkoutRecording(_UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
+    public WorkoutRecording(WorkoutMode mode, double startedAt, int utcOffsetSeconds, string workoutId): this(_UniffiHelpers.RustCall((ref UniffiRustCallStatus _status) =>
         {
             return _UniFFILib.uniffi_misavo_fn_constructor_workoutrecording_new(
                 FfiConverterTypeWorkoutMode.INSTANCE.Lower(mode),
                 FfiConverterDouble.INSTANCE.Lower(startedAt),
                 FfiConverterInt32.INSTANCE.Lower(utcOffsetSeconds),
                 FfiConverterString.INSTANCE.Lower(workoutId), ref _status);
-        }));
+        })) {
     }
 
 
