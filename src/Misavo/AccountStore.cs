@@ -56,6 +56,7 @@ internal sealed class AccountStore
     {
         string? saved = Settings.Get<string>("accountEmail");
         Email = saved ?? "";
+        config = AccountConfig.Load();
         // The start state comes only from config and the saved email. A saved email with no
         // refresh token is caught on the first authorized request.
         State = config is null ? AccountState.NotConfigured
@@ -66,7 +67,8 @@ internal sealed class AccountStore
         // signed-out use.
         firstLaunch = Settings.Get<DateTime?>("firstLaunchAt") ?? RecordFirstLaunch();
 
-        Task.Run(CheckHourly);
+        // Started on the UI thread, so Changed is raised there after each hourly wait.
+        _ = CheckHourly();
     }
 
     private static DateTime RecordFirstLaunch()

@@ -21,13 +21,13 @@ internal sealed class ChromeButton : Grid
   };
 
   readonly TextBlock glyphText = Theme.Text(
-    "", 10, Theme.InkMuted, FontWeights.Black, mono: true);
+    "", 10, Theme.InkMuted, FontWeights.Black);
 
   readonly TextBlock titleText = Theme.Text(
-    "", 11, Theme.InkMuted, FontWeights.Black, mono: true);
+    "", 11, Theme.InkMuted, FontWeights.Black);
 
   readonly TextBlock hintText = Theme.Text(
-    "", 9, Theme.InkMuted, FontWeights.Bold, mono: true);
+    "", 9, Theme.InkMuted, FontWeights.Bold);
 
   Color? tint;
   bool hovering;
@@ -37,7 +37,7 @@ internal sealed class ChromeButton : Grid
 
   public ChromeButton(
     string title, string glyph = null, Color? tint = null,
-    string hint = null, System.Action click = null)
+    string hint = null, System.Action action = null)
   {
     Cursor = Cursors.Hand;
     // Not focusable, so pressing the button leaves keyboard focus where it was.
@@ -67,7 +67,7 @@ internal sealed class ChromeButton : Grid
     Hint = hint;
     this.tint = tint;
 
-    if (click is not null) Click += click;
+    if (action is not null) Click += action;
 
     MouseEnter += (_, _) => { hovering = true; Refresh(); };
     // Leaving clears pressed, so a press dragged out and released elsewhere never clicks.

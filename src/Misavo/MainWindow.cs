@@ -604,7 +604,7 @@ sealed class MainWindow : Window
     {
         if (!sensors.Fits(plan))
         {
-            planError = "That plan is for a " + (plan.Sport() == WorkoutSport.Ride ? "ride" : "run");
+            planError = "That plan is for a " + (plan.Sport() == PlanSport.Bike ? "ride" : "run");
             RefreshPopup(PlanPopup);
             return;
         }

@@ -20,6 +20,10 @@ internal sealed record PanelSegments(string[] Labels, int Selected, Action<int> 
 
 internal sealed record ClockPeek(bool Held, Action<bool> Hold);
 
+/// <summary>A clock line under the value: what it counts and its reading, such as
+/// "step left" and "02:30".</summary>
+internal sealed record PanelClock(string Label, string Reading);
+
 /// <summary>
 /// One labelled row inside a panel section.
 /// </summary>

@@ -304,8 +304,8 @@ internal static class PanelContents
                 step.Name ?? $"Step {index + 1}",
                 Run(step) + " · " + target,
                 s.PlanFinished || index < s.PlanStepIndex ? SectionRowState.Done
-                : index == s.PlanStepIndex ? SectionRowState.Active
-                : SectionRowState.Before);
+                : index == s.PlanStepIndex ? SectionRowState.Current
+                : SectionRowState.Plain);
         }).ToArray();
         var position = s.PlanFinished ? "done" : $"{s.PlanStepIndex + 1}/{s.PlanStepCount}";
         return new[] { new PanelSection("steps", "Steps", position, rows) };

@@ -65,9 +65,9 @@ internal static class PlanLibrary
             // An FTP of zero or below, including an unset setting, is passed as null so the
             // importer does not convert against a zero wattage.
             int w = Settings.GetInt(FtpKey, 0);
-            return WorkoutPlan.FromZwo(text: text, fallbackName: fallbackName, ftpWatts: w > 0 ? w : null);
+            return WorkoutPlan.FromZwo(xml: text, fallbackName: fallbackName, ftpWatts: w > 0 ? w : null);
         }
-        return WorkoutPlan.FromJson(text: text, fallbackName: fallbackName);
+        return WorkoutPlan.FromJson(json: text, fallbackName: fallbackName);
     }
 
     /// <summary>Settings key for the bike FTP the ZWO importer converts against.</summary>

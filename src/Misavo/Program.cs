@@ -45,6 +45,9 @@ internal static class Program
         // when a window closes.
         var app = new Application { ShutdownMode = ShutdownMode.OnExplicitShutdown };
         app.DispatcherUnhandledException += (_, e) => CrashReporter.Record(e.Exception, "dispatcher");
+        // WPF installs its context only once app.Run starts the loop; the window's constructor
+        // needs it already, for the usage timer's first send and the account's hourly check.
+        System.Threading.SynchronizationContext.SetSynchronizationContext(new System.Windows.Threading.DispatcherSynchronizationContext());
         var window = new MainWindow();
         Updates.CheckInBackground();
         int exitCode = app.Run(window);

@@ -67,8 +67,8 @@ namespace Misavo
                 var text = days < 0 ? $"T+{-days}" : days == 0 ? "TODAY" : $"T-{days}";
                 var tint = days <= 0 ? Theme.Lime : Theme.Amber;
 
-                panel.Children.Add(Theme.Text(store.Name.Length == 0 ? "Race" : store.Name, 10, Theme.InkFaint, gap: true));
-                var count = Theme.Text(text, 26, Theme.Brush(tint), System.Windows.FontWeights.Black, gap: true);
+                panel.Children.Add(Theme.Text(store.Name.Length == 0 ? "Race" : store.Name, 10, Theme.InkFaint, upper: true));
+                var count = Theme.Text(text, 26, Theme.Brush(tint), System.Windows.FontWeights.Black, upper: true);
                 count.Effect = Theme.Phosphor(tint, 8);
                 count.Margin = new System.Windows.Thickness(0, 8, 0, 8);
                 panel.Children.Add(count);

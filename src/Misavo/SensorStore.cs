@@ -469,8 +469,8 @@ internal sealed class SensorStore
             .Select(p => (
                 Peripheral: p,
                 Link: ConnectedIds.Contains(p.Address) ? DeviceLink.Mine
-                    : SystemConnected.Contains(p.Address) ? DeviceLink.Connected
-                    : DeviceLink.Seen))
+                    : SystemConnected.Contains(p.Address) ? DeviceLink.HeldByOther
+                    : DeviceLink.Available))
             .OrderBy(entry => 2 - (int)entry.Link)
             .ThenBy(entry => entry.Peripheral.Name ?? "", StringComparer.CurrentCultureIgnoreCase);
 
@@ -1312,9 +1312,9 @@ internal sealed class SensorStore
         var biking = s.WorkoutMode == WorkoutMode.Biking;
         s.WorkoutLandscapeMeters = landscapeTravel.Update(new TravelInput(
             now,
-            machineMeters: running ? s.DistanceMeters : null,
-            paceMps: running && s.HasPace ? s.SpeedMps : null,
-            powerWatts: biking && s.EngineRunning ? s.PowerWatts : null)).Meters;
+            DistanceMeters: running ? s.DistanceMeters : null,
+            SpeedMps: running && s.HasPace ? s.SpeedMps : null,
+            PowerWatts: biking && s.EngineRunning ? s.PowerWatts : null)).Meters;
     }
 
     public void StartWorkout(WorkoutMode mode)
@@ -1376,7 +1376,7 @@ internal sealed class SensorStore
         }
         else
         {
-            StartWorkout(plan.Sport() == WorkoutSport.Cycling ? WorkoutMode.Biking : WorkoutMode.Running);
+            StartWorkout(plan.Sport() == PlanSport.Bike ? WorkoutMode.Biking : WorkoutMode.Running);
         }
 
         Plan = plan;
@@ -1400,7 +1400,7 @@ internal sealed class SensorStore
     /// <summary>Whether <paramref name="plan"/> can start now: no workout running, or one matching its sport.</summary>
     public bool Fits(WorkoutPlan plan) =>
         !Snapshot.WorkoutActive
-        || Snapshot.WorkoutMode == (plan.Sport() == WorkoutSport.Cycling ? WorkoutMode.Biking : WorkoutMode.Running);
+        || Snapshot.WorkoutMode == (plan.Sport() == PlanSport.Bike ? WorkoutMode.Biking : WorkoutMode.Running);
 
     /// <summary>Detaches the plan and releases ERG, leaving the free ride running.</summary>
     public void EndPlan()

@@ -66,12 +66,13 @@ internal static class Theme
     /// Upper-cases by default with the invariant culture, so the result does not vary with the
     /// user's locale.
     /// </summary>
-    public static TextBlock Text(string text, double size, Brush foreground, FontWeight? weight = null, bool upper = true) => new()
+    public static TextBlock Text(string text, double size, Brush foreground, FontWeight? weight = null, bool upper = true, bool italic = false) => new()
     {
         Text = upper ? text.ToUpperInvariant() : text,
         FontFamily = Pixel,
         FontSize = size,
         FontWeight = weight ?? FontWeights.Bold,
+        FontStyle = italic ? FontStyles.Italic : FontStyles.Normal,
         Foreground = foreground,
         TextTrimming = TextTrimming.CharacterEllipsis,
     };

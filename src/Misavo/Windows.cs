@@ -267,7 +267,7 @@ namespace Misavo
             intro.Margin = new System.Windows.Thickness(0, 10, 0, 10);
             header.Children.Add(intro);
             var opt = new System.Windows.Controls.CheckBox { Margin = new System.Windows.Thickness(0, 0, 0, 12) };
-            opt.Content = Theme.Text("Share equipment reports with MisaVo", 10, Theme.InkBrush, System.Windows.FontWeights.Bold, gap: false);
+            opt.Content = Theme.Text("Share equipment reports with MisaVo", 10, Theme.InkBrush, System.Windows.FontWeights.Bold, upper: false);
             // Off unless the user has turned it on. Each toggle saves at once.
             opt.IsChecked = Settings.GetBool("shareEquipmentReports", false);
             opt.Checked += (_, _) => Settings.Set("shareEquipmentReports", true);
@@ -309,7 +309,7 @@ namespace Misavo
                     // whole list with the error message.
                     foreach (var device in report.GetProperty("devices").EnumerateArray())
                     {
-                        var line = Theme.Text(Line(device), 10, Theme.InkBrush, System.Windows.FontWeights.Bold, gap: false);
+                        var line = Theme.Text(Line(device), 10, Theme.InkBrush, System.Windows.FontWeights.Bold, upper: false);
                         line.TextWrapping = System.Windows.TextWrapping.Wrap;
                         line.TextTrimming = System.Windows.TextTrimming.None;
                         list.Children.Add(line);
