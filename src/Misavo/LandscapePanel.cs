@@ -17,7 +17,7 @@ internal sealed class LandscapePanel : IExtraPanel
     private const string Host = "landscape.misavo";
     private static readonly Size Size = new(520, 200);
 
-    /// <summary>Served from the app folder, where the reviewed JS sits beside its licence note.</summary>
+    /// <summary>Served from the folder the bundled page is unpacked to, where the reviewed JS sits beside its licence note.</summary>
     private static string Folder => Path.Combine(AppPaths.Local, "landscape");
 
     private readonly SensorStore sensors;
@@ -216,11 +216,12 @@ internal sealed class LandscapePanel : IExtraPanel
         if (!ready || !Usage.Enabled || web.View.CoreWebView2 is not { } core) return;
         try
         {
-            // Expects a quoted "frames,gapUs,sceneUs" string; anything else is silently dropped.
+            // Expects a quoted "frames,over20,over33" string: the minute's frames and how many took
+            // over 20 and over 33 ms. Anything else is silently dropped.
             var parts = (await core.ExecuteScriptAsync("misavoLandscape.takeFrameStats()")).Trim('"').Split(',');
             if (parts.Length == 3 && uint.TryParse(parts[0], out var frames)
-                 && uint.TryParse(parts[1], out var gapUs) && uint.TryParse(parts[2], out var sceneUs))
-                Usage.LandscapeMinute(frames, gapUs, sceneUs);
+                 && uint.TryParse(parts[1], out var over20) && uint.TryParse(parts[2], out var over33))
+                Usage.LandscapeMinute(frames, over20, over33);
         }
         catch { }
     }

@@ -14,8 +14,8 @@ internal sealed class Peripheral
     public string Name { get; set; }
 
     /// <summary>
-    /// First eight of the twelve hex digits, e.g. address 0x0000A1B2C3D4E5F6 prints 0000A1B2C3D4
-    /// and gives "0000A1B2".
+    /// First eight of the twelve hex digits, e.g. address 0x0000A1B2C3D4E5F6 prints A1B2C3D4E5F6
+    /// and gives "A1B2C3D4".
     /// </summary>
     public string ShortId => Address.ToString("X12").Substring(0, 8);
 
