@@ -7,7 +7,7 @@ namespace uniffi.misavo {
 /// timeline without summing the steps before it.
 /// </summary>
 internal record PlanStep (
-    string Name,
+    string? Name,
     double Duration,
     double? DistanceMeters,
     bool InMeters,
