@@ -26,15 +26,13 @@ internal static class Forms
             BorderBrush = Theme.Brush(Theme.Ink, 0.3),
             BorderThickness = new Thickness(1),
             Padding = new Thickness(4, 3, 4, 3),
-            VerticalContentAlignment = VerticalAlignment.Center,
             ToolTip = placeholder,
         };
 
-        // The empty look is the box's own fill with the placeholder drawn on it, sized to the box
-        // so the brush neither stretches nor shifts the text.
+        // The empty look is the box's own fill with the placeholder drawn on it where typing
+        // starts, sized to the box so the brush neither stretches nor shifts the text.
         var hint = Theme.Text(placeholder, size, Theme.InkFaint, FontWeights.Bold, upper: false);
-        hint.VerticalAlignment = VerticalAlignment.Center;
-        hint.Margin = new Thickness(6, 0, 6, 0);
+        hint.Margin = new Thickness(7, 4, 7, 0);
         var face = new Grid { Background = Theme.Brush(Theme.PanelDark), Children = { hint } };
         face.SetBinding(FrameworkElement.WidthProperty, new Binding(nameof(FrameworkElement.ActualWidth)) { Source = field });
         face.SetBinding(FrameworkElement.HeightProperty, new Binding(nameof(FrameworkElement.ActualHeight)) { Source = field });
