@@ -1457,7 +1457,7 @@ namespace uniffi.misavo {
             ref UniffiRustCallStatus _uniffi_out_err
         );
         /// <summary>
-        /// sink is a handle to a managed log sink object. maxLevel is a serialized string. The
+        /// sink is a handle to a managed log sink object. maxLevel is a serialized LogLevel. The
         /// vtable has to be registered before this call so the native side can invoke the sink.
         /// The sink is passed as a ulong handle rather than a delegate, so whatever object it refers to
         /// on the managed side has to stay registered for as long as the core may log through it.
