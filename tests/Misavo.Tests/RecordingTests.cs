@@ -59,8 +59,8 @@ public class RecordingTests
     [Fact]
     public void FtpEstimateTakesTheBestMinuteSinceTheTestStarted()
     {
-        // The 400 W before the test started don't count.
-        var recording = Ride(Enumerable.Repeat<double?>(400, 30).ToArray());
+        // The 500 W before the test started don't count.
+        var recording = Ride(Enumerable.Repeat<double?>(500, 30).ToArray());
         recording.SetFtpTest(FtpTest.Ramp);
         Assert.Null(recording.FtpEstimate());
 
