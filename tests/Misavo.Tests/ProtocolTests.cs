@@ -74,12 +74,13 @@ public class ProtocolTests
     {
         byte[] released = [0x23, 0x08, 0xFF, 0xFF, 0xFF, 0xFF, 0x0F];
         byte[] rightShiftUp = [0x23, 0x08, 0xFF, 0xDF, 0xFF, 0xFF, 0x0F];
-        byte[] leftShiftDown = [0x23, 0x08, 0xFF, 0xFB, 0xFF, 0xFF, 0x0F];
+        byte[] rightShiftUpAndLeftShiftDown = [0x23, 0x08, 0xFF, 0xDB, 0xFF, 0xFF, 0x0F];
 
-        // As SensorStore feeds them: only a change of buttons asks for a shift.
+        // As SensorStore feeds them: only a change of buttons asks for a shift, and only the
+        // newly pressed shifter counts.
         uint previous = 0;
         var shifts = new List<sbyte>();
-        foreach (var packet in new[] { released, rightShiftUp, rightShiftUp, released, leftShiftDown, released })
+        foreach (var packet in new[] { released, rightShiftUp, rightShiftUp, rightShiftUpAndLeftShiftDown, released })
         {
             var controls = MisavoMethods.DecodeZwiftRide(packet)!;
             if (controls.Pressed == previous) continue;
@@ -87,7 +88,7 @@ public class ProtocolTests
             previous = controls.Pressed;
         }
         // Harder is a gear down, since each gear up eases the grade.
-        Assert.Equal(new sbyte[] { -1, 0, 1, 0 }, shifts);
+        Assert.Equal(new sbyte[] { -1, 1, 0 }, shifts);
 
         // With a controller linked for each hand, the right one gears harder whichever shifter.
         Assert.Equal(1, MisavoMethods.ZwiftRideShift(0, 0x2000, false));
