@@ -553,9 +553,11 @@ internal sealed class SensorStore
                 link.Release();
                 await Task.Delay(TimeSpan.FromSeconds(wait));
                 // The retry runs only if the supervisor is still waiting on this device and no
-                // other path has reconnected it during the delay.
+                // other path has reconnected it during the delay. A device given up on or let go
+                // meanwhile, and not reconnected, is no longer listed as linked.
                 if (linkWatch.IsWaiting(EquipmentId(peripheral)) && !links.ContainsKey(peripheral.Address))
                     Connect(peripheral);
+                else if (!links.ContainsKey(peripheral.Address)) { ConnectedIds.Remove(peripheral.Address); NotifyChanged(); }
             }
             else
             {
