@@ -495,6 +495,7 @@ pub fn log(level: LogLevel, target: &str, message: &str) {
         std::ptr::null_mut(),
         &mut status,
     );
+    drop(status.error_buf.into_vec());
     (vtable.free)(sink);
 }
 
