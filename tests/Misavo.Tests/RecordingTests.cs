@@ -84,9 +84,12 @@ public class TravelTests
         // The machine started its count again: nothing is lost.
         Assert.Equal(10, distance.Track(2, 3, 5).Meters);
         Assert.Equal(25, distance.Track(3, 3, 20).Meters);
+        // A packet without the count, as a machine splits its data, leaves it to the next one.
+        Assert.Equal(new DistanceReading(25, true), distance.Track(3.5, 3, null));
+        Assert.Equal(35, distance.Track(4, 3, 30).Meters);
 
-        Assert.Equal(25, distance.LinkLost(true));
-        Assert.Equal(25, distance.Track(10, 3, 900).Meters);
+        Assert.Equal(35, distance.LinkLost(true));
+        Assert.Equal(35, distance.Track(10, 3, 900).Meters);
         Assert.Equal(0, distance.LinkLost(false));
     }
 

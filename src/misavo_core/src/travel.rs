@@ -21,8 +21,8 @@ fn gap(last: Option<f64>, now: f64) -> f64 {
 #[derive(Default)]
 struct Tracked {
     meters: f64,
-    /// The machine's last count, which the next one is measured from; None after a reading
-    /// without one, a lost link or a new count.
+    /// The machine's last count, which the next one is measured from; None until a count
+    /// comes, and after a lost link or a new workout.
     machine: Option<f64>,
     last_now: Option<f64>,
 }
@@ -45,13 +45,13 @@ impl DistanceTracker {
                 }
                 t.machine = Some(m);
             }
-            None => {
-                t.meters += speed_mps.max(0.0) * gap(t.last_now, now);
-                t.machine = None;
-            }
+            // A machine that counts may split its data over packets: one without the count
+            // leaves the count to the next one.
+            None if t.machine.is_some() => {}
+            None => t.meters += speed_mps.max(0.0) * gap(t.last_now, now),
         }
         t.last_now = Some(now);
-        DistanceReading { meters: t.meters, from_machine: machine_meters.is_some() }
+        DistanceReading { meters: t.meters, from_machine: t.machine.is_some() }
     }
 
     fn restart(&self) {
