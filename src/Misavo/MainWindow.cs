@@ -298,7 +298,7 @@ sealed class MainWindow : Window
         stopPopup = Popover(stopKey, 270, () => StopSignature(), () => StopPopover());
         devicesPopup = Popover(devicesKey, 470, () => DevicesSignature(), () => DevicesPopover());
         pushPopup = Popover(pushKey, 430, () => PushSignature(), () => PushPopover());
-        helpPopup = Popover(helpKey, 240, () => "", () => HelpPopover());
+        helpPopup = Popover(helpKey, 240, () => $"{Usage.Enabled}", () => HelpPopover());
         removedPopup = Popover(removedKey, 230, () => string.Join(",", layout.Removed), () => RemovedPopover());
         extrasPopup = Popover(extrasKey, 230, () => string.Join(",", ExtraPanels.Offered.Select(extras.Contains)), () => ExtrasPopover());
         accountPopup = Popover(accountKey, 430, () => AccountSignature(), () => AccountPopover());
@@ -931,7 +931,8 @@ sealed class MainWindow : Window
         return
             $"{sensors.PendingPush?.GetHashCode()}{sensors.PushStatus}{account.State}" +
             $"{account.StravaConnected}{account.StravaFull}{account.StravaWaitlisted}{account.WebhookConfigured}" +
-            $"{account.Status}{account.Busy}{job?.Status}{job?.WorkoutId}";
+            $"{account.Status}{account.Busy}{job?.Status}{job?.WorkoutId}" +
+            string.Join(",", equipmentVerdicts.Select(verdict => $"{verdict.Key}={verdict.Value}"));
     }
 
     /// <summary>Preview of what goes into Strava's upload form, then the action.</summary>

@@ -1011,7 +1011,8 @@ internal sealed class SensorStore
             {
                 var data = MisavoMethods.DecodeIndoorBikeData(bytes);
                 lastTelemetry = Now;
-                trainerSpeedMps = data.SpeedMps;
+                // A trainer that splits its data over packets sends speed in only one of them.
+                trainerSpeedMps = data.SpeedMps ?? trainerSpeedMps;
                 // Outside a workout, gearing follows each bike packet. During a workout,
                 // TickWorkout drives it instead.
                 if (!s.WorkoutActive) UpdateGearing(Now);
