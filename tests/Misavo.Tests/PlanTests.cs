@@ -37,6 +37,19 @@ public class PlanTests
     }
 
     [Fact]
+    public void ReadsBackANameBeyondTheBasicPlaneThatTheCreatorEscapes()
+    {
+        // The creator's JSON escapes 🚴 as a surrogate pair, \uD83D\uDEB4.
+        var draft = new DraftPlan { Name = "Hills 🚴" };
+        draft.Entries[0].Steps[0].Name = "Spin 🚴";
+
+        using var plan = WorkoutPlan.FromJson(draft.Json(), null);
+
+        Assert.Equal("Hills 🚴", plan.Name());
+        Assert.Equal("Spin 🚴", plan.Steps()[0].Name);
+    }
+
+    [Fact]
     public void RefusesAnInvalidPlanWithAMessageForTheCreator()
     {
         var draft = new DraftPlan { Entries = [Step("Warmup", "5:00"), Step("Main", "20:00", watts: "-20")] };

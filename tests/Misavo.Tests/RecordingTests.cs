@@ -57,6 +57,22 @@ public class RecordingTests
     }
 
     [Fact]
+    public void AZeroHeartRateIsNoReading()
+    {
+        // A strap gone quiet is recorded as 0 bpm, as the app records it.
+        var recording = new WorkoutRecording(WorkoutMode.Biking, StartedAt, 0, "3f2a");
+        recording.Append(new SampleInput(0, 0, 0, 8, 200, 150, 90, null, true));
+        recording.Append(new SampleInput(1, 1, 8, 8, 200, 0, 90, null, true));
+        var payload = recording.Payload();
+
+        Assert.Equal((150.0, 150.0), (payload.Summary.AvgHeartRateBpm, payload.Summary.MaxHeartRateBpm));
+        Assert.True(double.IsNaN(payload.Samples[1].HeartRateBpm));
+        XNamespace ns = "http://www.garmin.com/xmlschemas/TrainingCenterDatabase/v2";
+        var points = XDocument.Parse(recording.Tcx()).Descendants(ns + "Trackpoint").ToList();
+        Assert.Equal(["150", null], points.Select(p => p.Element(ns + "HeartRateBpm")?.Value));
+    }
+
+    [Fact]
     public void FtpEstimateTakesTheBestMinuteSinceTheTestStarted()
     {
         // The 500 W before the test started don't count.

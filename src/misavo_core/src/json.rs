@@ -177,6 +177,12 @@ impl Parser<'_> {
         }
     }
 
+    fn hex4(&mut self) -> Result<u32, String> {
+        let hex = self.s.get(self.pos..self.pos + 4).ok_or("bad \\u escape")?;
+        self.pos += 4;
+        u32::from_str_radix(std::str::from_utf8(hex).map_err(|_| "bad \\u escape")?, 16).map_err(|_| "bad \\u escape".into())
+    }
+
     fn string(&mut self) -> Result<String, String> {
         if self.s.get(self.pos) != Some(&b'"') {
             return Err(format!("expected a string at {}", self.pos));
@@ -200,10 +206,17 @@ impl Parser<'_> {
                         b'b' => '\u{8}',
                         b'f' => '\u{c}',
                         b'u' => {
-                            let hex = self.s.get(self.pos..self.pos + 4).ok_or("bad \\u escape")?;
-                            self.pos += 4;
-                            let code = u32::from_str_radix(std::str::from_utf8(hex).map_err(|_| "bad \\u escape")?, 16)
-                                .map_err(|_| "bad \\u escape")?;
+                            let mut code = self.hex4()?;
+                            // A high surrogate followed by a low one escapes one character.
+                            if (0xD800..0xDC00).contains(&code) && self.s.get(self.pos..self.pos + 2) == Some(b"\\u") {
+                                self.pos += 2;
+                                let low = self.hex4()?;
+                                if (0xDC00..0xE000).contains(&low) {
+                                    code = 0x10000 + ((code - 0xD800) << 10) + (low - 0xDC00);
+                                } else {
+                                    self.pos -= 6;
+                                }
+                            }
                             char::from_u32(code).unwrap_or('\u{fffd}')
                         }
                         other => other as char,

@@ -350,7 +350,10 @@ pub extern "C" fn uniffi_misavo_fn_constructor_workoutrecording_new(
 pub extern "C" fn uniffi_misavo_fn_method_workoutrecording_append(handle: u64, input: RustBuffer, status: &mut RustCallStatus) {
     call(status, || {
         let this = unsafe { take::<WorkoutRecording>(handle) };
-        this.state.lock().unwrap().samples.push(lift(input));
+        let mut sample: SampleInput = lift(input);
+        // A heart rate of 0 is no reading: a quiet strap, not a stopped heart.
+        sample.heart_rate_bpm = sample.heart_rate_bpm.filter(|&bpm| bpm > 0.0);
+        this.state.lock().unwrap().samples.push(sample);
         Ok(())
     })
 }
