@@ -549,7 +549,8 @@ internal sealed class AccountStore
                 ["client_id"] = cfg.ClientId,
             });
         }
-        catch
+        // Only a refusal signs out; a network error leaves the session for the next try.
+        catch (AccountException)
         {
             ClearSession();
             throw new AccountException("Your sign-in expired; sign in again", false);
@@ -582,7 +583,7 @@ internal sealed class AccountStore
             string? message = null;
             // The server's own message is shown when the body is JSON with one; otherwise the
             // status code is shown.
-            try { message = JsonDocument.Parse(body).RootElement.GetProperty("message").GetString(); }
+            try { using var doc = JsonDocument.Parse(body); message = doc.RootElement.GetProperty("message").GetString(); }
             catch { /* not every answer is JSON */ }
             throw new AccountException(message ?? $"MisaVo answered {(int)response.StatusCode}", false);
         }

@@ -1416,6 +1416,8 @@ sealed class MainWindow : Window
         // closes it.
         if (pushNeedsAttention && !hadPendingPush)
         {
+            // Set first: SetTransparent below runs Refresh again, which must not see the edge too.
+            hadPendingPush = true;
             // Signed in: save the workout's FTP estimate to the account.
             if (account.State == AccountState.SignedIn &&
                 sensors.PendingPush?.FtpEstimate() is { } estimate)

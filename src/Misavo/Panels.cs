@@ -118,7 +118,11 @@ sealed class WebPagePanel : IExtraPanel
         // Before the WebView2 core is ready, CoreWebView2 is null and loading does nothing. Start
         // loads the saved URL itself once the core exists.
         if (trimmed.Length == 0 || web.View.CoreWebView2 == null) return;
-        var value = trimmed.Contains("://") ? trimmed : "https://" + trimmed;
+        // Text with a space, or with neither a dot nor a port, is a search rather than an address.
+        var value = trimmed.Contains("://") ? trimmed
+            : trimmed.Any(char.IsWhiteSpace) || !trimmed.Contains('.') && !trimmed.Contains(':')
+                ? "https://www.bing.com/search?q=" + Uri.EscapeDataString(trimmed)
+                : "https://" + trimmed;
         if (!Uri.TryCreate(value, UriKind.Absolute, out var uri)) return;
         // Navigate can throw ArgumentException for a URI it rejects. The input is then ignored and
         // the current page stays.

@@ -125,10 +125,10 @@ internal sealed partial class TerritoryPanel : IExtraPanel
 
     public bool HandleKey(Key key, bool down)
     {
-        // Returns false for non-steering keys and for chords with Ctrl, Alt or Win, leaving those
-        // to other handlers; Shift is allowed.
+        // Returns false for non-steering keys and for presses chorded with Ctrl, Alt or Win, leaving
+        // those to other handlers; Shift is allowed. A release always lets the key go.
         if (!Keys.Contains(key)
-            || (Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Alt | ModifierKeys.Windows)) != 0)
+            || down && (Keyboard.Modifiers & (ModifierKeys.Control | ModifierKeys.Alt | ModifierKeys.Windows)) != 0)
             return false;
         if (down)
             held.Add(key);

@@ -89,14 +89,10 @@ internal static class Usage
     }
 
     public static void PanelOpen(UsagePanel panel, double seconds) { if (Enabled) Log.PanelOpen(panel, seconds); }
-    /// <summary>
-    /// These four record even while off, unlike the calls around them; the queue is only written or
-    /// sent when enabled.
-    /// </summary>
-    public static void WorkoutStarted() => Log.WorkoutStarted();
-    public static void Overlay(bool on) => Log.Overlay(on);
-    public static void ErgWritten() => Log.ErgWritten();
-    public static void GearingWritten() => Log.GearingWritten();
+    public static void WorkoutStarted() { if (Enabled) Log.WorkoutStarted(); }
+    public static void Overlay(bool on) { if (Enabled) Log.Overlay(on); }
+    public static void ErgWritten() { if (Enabled) Log.ErgWritten(); }
+    public static void GearingWritten() { if (Enabled) Log.GearingWritten(); }
     public static void WorkoutEnded(WorkoutMode mode, bool plan, bool stepChime, double seconds) { if (Enabled) Log.WorkoutEnded(mode, plan, stepChime, seconds); }
     public static void WorkoutOutcome(UsageOutcome outcome) { if (Enabled) Log.WorkoutOutcome(outcome); }
     public static void PushResult(bool ok, string code, double? seconds) { if (Enabled) Log.PushResult(ok, code, seconds); }

@@ -123,8 +123,8 @@ internal sealed class WorkoutCreatorWindow : Window
         };
         sensors.Changed += BuildActions;
         // Unsubscribing on close keeps the long-lived sensor store from calling into a closed
-        // window.
-        Closed += delegate { sensors.Changed -= BuildActions; };
+        // window; a plan this window still owns is released.
+        Closed += delegate { sensors.Changed -= BuildActions; valid?.Plan.Dispose(); valid = null; };
         Rebuild();
         BuildLibrary();
     }

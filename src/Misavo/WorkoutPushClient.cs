@@ -38,7 +38,7 @@ internal sealed class WorkoutPushClient(PushConfig config)
             string? reason = null;
             // A body that isn't JSON, or lacks a string message, leaves reason null, so the error
             // says "no message".
-            try { reason = JsonDocument.Parse(body).RootElement.GetProperty("message").GetString(); }
+            try { using var doc = JsonDocument.Parse(body); reason = doc.RootElement.GetProperty("message").GetString(); }
             catch { }
             throw new InvalidOperationException($"Webhook refused it ({(int)response.StatusCode}): {reason ?? "no message"}");
         }
