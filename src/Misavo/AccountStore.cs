@@ -440,10 +440,9 @@ internal sealed class AccountStore
             if (latest.Status is "complete" or "failed")
             {
                 bool ok = latest.Status == "complete";
-                string status = latest.Status;
                 double? seconds = pushStartedAt is { } started
                     ? (DateTime.UtcNow - started).TotalSeconds : null;
-                Usage.PushResult(ok, status, seconds);
+                Usage.PushResult(ok, latest.Status, seconds);
                 return;
             }
         }

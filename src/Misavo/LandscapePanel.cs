@@ -232,7 +232,7 @@ internal sealed class LandscapePanel : IExtraPanel
         var kmUnits = km();
         var script = string.Format(CultureInfo.InvariantCulture,
             "misavoLandscape.update({0}, '{1}', {2}, '{3}')",
-            meters, mode, kmUnits ? 1000.0 : 1609.344, kmUnits ? "km" : "mi");
+            meters, mode, kmUnits ? 1000.0 : Miles.MetersPerMile, kmUnits ? "km" : "mi");
         try { await core.ExecuteScriptAsync(script); }
         catch (Exception e)
         {

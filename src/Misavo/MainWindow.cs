@@ -524,7 +524,6 @@ sealed class MainWindow : Window
             foreach (var path in planFiles)
             {
                 var row = new StackPanel { Orientation = System.Windows.Controls.Orientation.Horizontal };
-                // -
                 row.Children.Add(Key(Path.GetFileNameWithoutExtension(path), "▦", Theme.Amber, () => StartPlan(path)));
                 if (!PlanLibrary.IsZwo(path) && !sensors.Snapshot.WorkoutActive)
                 {
@@ -575,7 +574,7 @@ sealed class MainWindow : Window
         var label = Theme.Text("FTP", 9, Theme.InkFaint, FontWeights.Black);
         label.VerticalAlignment = System.Windows.VerticalAlignment.Center;
         label.Margin = new Thickness(0, 0, 8, 0);
-        var saved = Settings.GetInt("ftpWatts");
+        var saved = Settings.GetInt(PlanLibrary.FtpKey);
         var field = Forms.Field("Your FTP in watts, for Zwift .zwo plans",
             saved > 0 ? saved.ToString() : "", 10);
         field.Width = 60;
@@ -584,9 +583,9 @@ sealed class MainWindow : Window
             // Only 1–2000 W is stored. Clearing the field removes the setting, and any other text
             // leaves the saved value as it was.
             if (int.TryParse(field.Text.Trim(), out var watts) && watts > 0 && watts <= 2000)
-                Settings.Set("ftpWatts", watts);
+                Settings.Set(PlanLibrary.FtpKey, watts);
             else if (field.Text.Trim().Length == 0)
-                Settings.Remove("ftpWatts");
+                Settings.Remove(PlanLibrary.FtpKey);
         };
         var watt = Theme.Text("W", 9, Theme.InkFaint, FontWeights.Black);
         watt.VerticalAlignment = System.Windows.VerticalAlignment.Center;
@@ -648,7 +647,7 @@ sealed class MainWindow : Window
     string DevicesSignature()
     {
         return sensors.Status + Settings.GetBool("showAllDevices") +
-               string.Join(",", sensors.ListedDevices.Select(entry => $"{entry.Item1.Address}{entry.Item1.Name}{entry.Item2}"));
+               string.Join(",", sensors.ListedDevices.Select(entry => $"{entry.Peripheral.Address}{entry.Peripheral.Name}{entry.Link}"));
     }
 
     UIElement DevicesPopover()
@@ -784,9 +783,8 @@ sealed class MainWindow : Window
         var removed = layout.Removed;
         foreach (var id in removed)
         {
-            var panelId = id;
             stack.Children.Add(Key(PanelContents.Name(id), PanelContents.Glyph(id),
-                PanelContents.Tint(id), () => { layout.Restore(panelId); Refresh(); }));
+                PanelContents.Tint(id), () => { layout.Restore(id); Refresh(); }));
         }
         if (removed.Length > 1)
             stack.Children.Add(Key("Bring all back", "↺", null, () => { layout.RestoreAll(); Refresh(); }));
@@ -955,7 +953,7 @@ sealed class MainWindow : Window
         details.Children.Add(PushRow("Start", payload.StartDateLocal));
         details.Children.Add(PushRow("Elapsed", MisavoMethods.FormatClock(payload.ElapsedTime)));
         details.Children.Add(PushRow("Working", MisavoMethods.FormatClock(payload.MovingTime)));
-        details.Children.Add(PushRow("Distance", $"{payload.Distance / 1000:0.00} km · {payload.Distance / 1609.344:0.00} mi"));
+        details.Children.Add(PushRow("Distance", $"{payload.Distance / 1000:0.00} km · {payload.Distance / Miles.MetersPerMile:0.00} mi"));
         var summary = payload.Summary;
         if (summary.AvgPowerWatts > 0) details.Children.Add(PushRow("Power", $"avg {(int)summary.AvgPowerWatts} W · max {(int)summary.MaxPowerWatts} W"));
         if (summary.AvgHeartRateBpm > 0) details.Children.Add(PushRow("Heart", $"avg {(int)summary.AvgHeartRateBpm} · max {(int)summary.MaxHeartRateBpm} bpm"));
@@ -1049,9 +1047,9 @@ sealed class MainWindow : Window
 
         var stack = new StackPanel();
         var headingRow = new DockPanel { Margin = new Thickness(0, 0, 0, 6) };
-        var sharing = Theme.Text("WORKED?", 9, Theme.InkFaint, FontWeights.Black);
-        DockPanel.SetDock(sharing, Dock.Right);
-        headingRow.Children.Add(sharing);
+        var workedHeading = Theme.Text("WORKED?", 9, Theme.InkFaint, FontWeights.Black);
+        DockPanel.SetDock(workedHeading, Dock.Right);
+        headingRow.Children.Add(workedHeading);
         headingRow.Children.Add(Theme.Text("EQUIPMENT", 9, Theme.InkFaint, FontWeights.Black));
         stack.Children.Add(headingRow);
 
@@ -1243,12 +1241,12 @@ sealed class MainWindow : Window
         if (snap.FtpResult is { } ftp && ftp.FtpWatts != copiedFtpResult)
         {
             copiedFtpResult = ftp.FtpWatts;
-            Settings.Set("ftpWatts", ftp.FtpWatts);
+            Settings.Set(PlanLibrary.FtpKey, ftp.FtpWatts);
         }
 
         // No FTP set locally: take the account's.
-        if (Settings.GetInt("ftpWatts") == 0 && account.User?.Ftp is { } account_ftp)
-            Settings.Set("ftpWatts", account_ftp.Watts);
+        if (Settings.GetInt(PlanLibrary.FtpKey) == 0 && account.User?.Ftp is { } accountFtp)
+            Settings.Set(PlanLibrary.FtpKey, accountFtp.Watts);
 
         // While the support ask shows, it hides the workout, device and layout keys
         // and brings the window out of overlay mode.
@@ -1289,7 +1287,7 @@ sealed class MainWindow : Window
             held => { if (held != peekingClock) { peekingClock = held; Dispatcher.BeginInvoke(new Action(Refresh)); } });
 
         var minimized = new List<(PanelId Id, PanelContent Content)>();
-        var anyFile = false;
+        var anyContent = false;
         foreach (var id in PanelIds.All)
         {
             var content = PanelContents.Content(id, snap, erg, units, sound, peek);
@@ -1302,7 +1300,7 @@ sealed class MainWindow : Window
                 continue;
             }
 
-            anyFile = true;
+            anyContent = true;
             if (layout.IsRemoved(id))
             {
                 if (telemetry.Remove(id, out var removed))
@@ -1360,7 +1358,7 @@ sealed class MainWindow : Window
             }
             else
             {
-                anyFile = true;
+                anyContent = true;
                 if (!extraPanels.TryGetValue(id, out var panel))
                 {
                     panel = id switch
@@ -1386,7 +1384,7 @@ sealed class MainWindow : Window
 
         // "NO SIGNAL" shows only when no telemetry or extra panel has content. Removed or
         // minimized panels still count as having content.
-        emptyState.Visibility = !transparent && !anyFile ? Visibility.Visible : Visibility.Collapsed;
+        emptyState.Visibility = !transparent && !anyContent ? Visibility.Visible : Visibility.Collapsed;
 
         // A finished FTP test shows its result, out of overlay mode.
         var prompt = sensors.FtpPrompt;
@@ -1458,10 +1456,9 @@ sealed class MainWindow : Window
 
         foreach (var (id, content) in minimized)
         {
-            var panelId = id;
             var chip = new MinimizedChip(id, content, customizing,
-                () => { layout[panelId] = layout[panelId] with { Minimized = false }; Refresh(); },
-                () => { layout.Remove(panelId); Refresh(); });
+                () => { layout[id] = layout[id] with { Minimized = false }; Refresh(); },
+                () => { layout.Remove(id); Refresh(); });
 
             if (layout[id] is { ChipX: { } chipX, ChipY: { } chipY })
             {

@@ -27,8 +27,8 @@ sealed class MovablePanel : Canvas
     PanelConfig config;
     readonly Grid box = new();          // the boxed card
     readonly Border titleBackground = new() { IsHitTestVisible = false };
-    readonly TextBlock glyphText = (TextBlock)Theme.Text("", 9, Theme.Brush(Theme.PanelDark), FontWeights.Black);
-    readonly TextBlock titleText = (TextBlock)Theme.Text("", 9, Theme.Brush(Theme.PanelDark), FontWeights.Black);
+    readonly TextBlock glyphText = Theme.Text("", 9, Theme.Brush(Theme.PanelDark), FontWeights.Black);
+    readonly TextBlock titleText = Theme.Text("", 9, Theme.Brush(Theme.PanelDark), FontWeights.Black);
     readonly StackPanel accessories = new() { Orientation = Orientation.Horizontal, HorizontalAlignment = HorizontalAlignment.Right };
     readonly Border cardBackground = new();
     readonly Rectangle border = new() { IsHitTestVisible = false };
@@ -466,7 +466,7 @@ sealed class MovablePanel : Canvas
             Margin = new Thickness(8, 4, 8, 4),
             Cursor = Cursors.Hand
         };
-        var chevron = (TextBlock)Theme.Text(open ? "▾" : "▸", 9, Theme.Brush(config.Tint), FontWeights.Black);
+        var chevron = Theme.Text(open ? "▾" : "▸", 9, Theme.Brush(config.Tint), FontWeights.Black);
         chevron.Margin = new Thickness(0, 0, 5, 0);
         DockPanel.SetDock(chevron, Dock.Left);
         header.Children.Add(chevron);

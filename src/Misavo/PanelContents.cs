@@ -83,7 +83,7 @@ internal static class PanelContents
         if (speedMps <= 0) return "—";
         // Seconds per mile is metres per mile over metres per second, rounded to whole seconds;
         // 3.0 m/s gives 1609.344 / 3.0 ≈ 536 s, shown as 08:56.
-        var secondsPerMile = (int)Math.Round(1609.344 / speedMps);
+        var secondsPerMile = (int)Math.Round(Miles.MetersPerMile / speedMps);
         return $"{secondsPerMile / 60:00}:{secondsPerMile % 60:00}";
     }
 
@@ -120,7 +120,7 @@ internal static class PanelContents
                 if (!s.HasDistance && !(s.WorkoutActive && s.WorkoutMode == WorkoutMode.Running)) return null;
                 {
                     // Metres per kilometre or per mile; 5000 m shows as 5.00 km or 3.11 mi.
-                    var value = s.DistanceMeters / (units.Km ? 1000.0 : 1609.344);
+                    var value = s.DistanceMeters / (units.Km ? 1000.0 : Miles.MetersPerMile);
                     // The segments switch the spelling between miles and kilometres.
                     return new PanelContent("Distance", value.ToString("0.00"))
                     {
@@ -266,7 +266,7 @@ internal static class PanelContents
         var reading = s.PlanRemainingMeters is { } meters
             ? inMeters
                 ? meters.ToString("0", CultureInfo.InvariantCulture) + " m"
-                : (meters / 1609.344).ToString("0.00", CultureInfo.InvariantCulture) + " mi"
+                : (meters / Miles.MetersPerMile).ToString("0.00", CultureInfo.InvariantCulture) + " mi"
             : Elapsed(s.PlanRemaining);
         return new PanelClock(label, reading);
     }
@@ -286,11 +286,11 @@ internal static class PanelContents
             // An until-distance step shows the absolute mark to reach, always in miles; a plain
             // distance step honours its own metres flag.
             if (step.UntilMeters is { } until)
-                return "to " + Miles.Format(until / 1609.344) + " mi";
+                return "to " + Miles.Format(until / Miles.MetersPerMile) + " mi";
             if (step.DistanceMeters is { } distance)
                 return step.InMeters
                     ? Meters.Format(distance) + " m"
-                    : Miles.Format(distance / 1609.344) + " mi";
+                    : Miles.Format(distance / Miles.MetersPerMile) + " mi";
             return Elapsed(step.Duration);
         }
         var rows = s.PlanSteps.Select((step, index) =>

@@ -64,8 +64,8 @@ internal static class PlanLibrary
         {
             // An FTP of zero or below, including an unset setting, is passed as null so the
             // importer does not convert against a zero wattage.
-            int w = Settings.GetInt(FtpKey, 0);
-            return WorkoutPlan.FromZwo(xml: text, fallbackName: fallbackName, ftpWatts: w > 0 ? w : null);
+            int ftpWatts = Settings.GetInt(FtpKey, 0);
+            return WorkoutPlan.FromZwo(xml: text, fallbackName: fallbackName, ftpWatts: ftpWatts > 0 ? ftpWatts : null);
         }
         return WorkoutPlan.FromJson(json: text, fallbackName: fallbackName);
     }

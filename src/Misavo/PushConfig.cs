@@ -15,8 +15,8 @@ internal sealed record PushConfig(Uri Endpoint, string Token)
         // The environment endpoint wins over the file, and an unparseable value falls through to
         // the file rather than disabling push.
         var env = Environment.GetEnvironmentVariable("MISAVO_PUSH_ENDPOINT");
-        if (env is not null && Uri.TryCreate(env, UriKind.Absolute, out var dev))
-            return new PushConfig(dev, Environment.GetEnvironmentVariable("MISAVO_PUSH_TOKEN") ?? "");
+        if (env is not null && Uri.TryCreate(env, UriKind.Absolute, out var envEndpoint))
+            return new PushConfig(envEndpoint, Environment.GetEnvironmentVariable("MISAVO_PUSH_TOKEN") ?? "");
 
         try
         {

@@ -426,15 +426,15 @@ internal sealed class SensorStore
 
         // Accumulate over the whole scan. A heart-rate monitor can enumerate its service
         // across several advertising packets, and accepting on the first one means missing it.
-        if (!advertised.TryGetValue(address, out var services_))
-            advertised[address] = services_ = [];
+        if (!advertised.TryGetValue(address, out var advertisedServices))
+            advertised[address] = advertisedServices = [];
         // Services are unioned across packets from the same scan, so acceptance can succeed on a
         // later packet after an earlier one was rejected.
-        services_.UnionWith(services);
+        advertisedServices.UnionWith(services);
 
         // A remembered peripheral is auto-connected from the scan; show-all gives the
         // manual connect path for everything else.
-        if (!remembered.Contains(address) && !MisavoMethods.DeviceAccepted(name, [.. services_], Settings.GetBool(ShowAllKey, false)))
+        if (!remembered.Contains(address) && !MisavoMethods.DeviceAccepted(name, [.. advertisedServices], Settings.GetBool(ShowAllKey, false)))
             return;
 
         var found = new Peripheral(address, name);
@@ -601,7 +601,7 @@ internal sealed class SensorStore
             if (notifies || indicates)
             {
                 var uuid = characteristic.Uuid;
-                TypedEventHandler<GattCharacteristic, GattValueChangedEventArgs> handler = (b, args) =>
+                TypedEventHandler<GattCharacteristic, GattValueChangedEventArgs> handler = (_, args) =>
                 {
                     CryptographicBuffer.CopyToByteArray(args.CharacteristicValue, out byte[] bytes);
                     // A null copy becomes an empty array, so Received never sees null bytes.

@@ -45,11 +45,8 @@ internal sealed partial class TerritoryPanel
         static readonly Brush VoidBrush = Theme.Brush(Theme.Void);
         static readonly Brush BoardBrush = Theme.Brush(Theme.PanelDark);
         static readonly Pen GridPen = new(Theme.Brush(Theme.Ink, 0.07), 1);
-        /// <summary>
-        /// Stroke widths reuse HighlightSeconds, so 1.5 units.
-        /// </summary>
-        static readonly Pen RiderPen = new(Theme.Brush(Theme.Magenta), HighlightSeconds);
-        static readonly Pen BotPen = new(VoidBrush, HighlightSeconds);
+        static readonly Pen RiderPen = new(Theme.Brush(Theme.Magenta), 1.5);
+        static readonly Pen BotPen = new(VoidBrush, 1.5);
         static readonly Color[] BotColors =
         {
             Theme.Amber, Theme.Violet, Theme.Orange, Theme.Red, Theme.Hex(0x3BFFB0)
@@ -170,8 +167,8 @@ internal sealed partial class TerritoryPanel
             // The rider stays at the centre, with ground, speed and power beneath.
             DrawRider(context, center, frame.Heading, frame.SpeedMps, cell * 1.4,
                 Theme.InkBrush, RiderPen, Streaks[1], cell);
-            double name = cell * 1.4 + 4;
-            double y = center.Y + name;
+            double labelOffset = cell * 1.4 + 4;
+            double y = center.Y + labelOffset;
             Label(context, Count(frame.OwnedCells), 12, Theme.Brush(Theme.Lime), new Point(center.X, y));
             y += 16;
             double kmh = frame.SpeedMps * 3.6;
@@ -184,7 +181,7 @@ internal sealed partial class TerritoryPanel
                 new Rect(center.X - 30, y, 60 * Math.Min(1, kmh / TopSpeedKmh), 3));
             // Messages stack upward from 12 units above the rider; a cut label rises 13 units
             // higher when a capture label is also up.
-            double feed = center.Y - name - 12;            // messages stack above the rider
+            double feed = center.Y - labelOffset - 12;            // messages stack above the rider
             if (highlight > 0)
             {
                 Label(context, $"+{frame.LastCaptureCells} CAPTURED", 8,

@@ -21,10 +21,10 @@ internal sealed partial class TerritoryPanel
         double watts = snapshot.HasPower ? snapshot.PowerWatts : 0;
         if (held.Contains(Key.W) || held.Contains(Key.Up)) watts = Math.Max(watts, PedalWatts);
         if (held.Contains(Key.S) || held.Contains(Key.Down)) watts = 0;   // S is coast, not reverse
-        int keys = (held.Contains(Key.D) || held.Contains(Key.Right) ? 1 : 0)
+        int keySteer = (held.Contains(Key.D) || held.Contains(Key.Right) ? 1 : 0)
                  - (held.Contains(Key.A) || held.Contains(Key.Left) ? 1 : 0);
         // Keys and the Ride's steering add up, clamped to one turn each way.
-        sbyte steering = (sbyte)Math.Clamp(keys + sensors.RideSteer, -1, 1);
+        sbyte steering = (sbyte)Math.Clamp(keySteer + sensors.RideSteer, -1, 1);
 
         var next = game.Step(new uniffi.misavo.TerritoryInput(
             now, watts, steering, autopilot, Board.ViewWidth, Board.ViewHeight));
@@ -37,7 +37,7 @@ internal sealed partial class TerritoryPanel
         }
         frame = next;
         double glow = captureAt is { } at ? Math.Max(0, 1 - (now - at) / HighlightSeconds) : 0;
-        double cut = cutAt is { } cutAt2 ? Math.Max(0, 1 - (now - cutAt2) / HighlightSeconds) : 0;
+        double cut = cutAt is { } cutTime ? Math.Max(0, 1 - (now - cutTime) / HighlightSeconds) : 0;
         board.Show(next, glow, cut);
         // Standings are rebuilt only when the revision changes or the list is empty, not on every
         // tick.

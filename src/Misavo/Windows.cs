@@ -153,7 +153,7 @@ namespace Misavo
             // Stamped before the prompt, so each report is offered once even if the user quits
             // while the dialog is open.
             Settings.Set(CheckedKey, DateTime.UtcNow);
-            if (since is not { } since2 || NewestReport(since2) is not { } report)
+            if (since is not { } lastCheck || NewestReport(lastCheck) is not { } report)
                 return;
             SessionLog.Shared.Warn("crash", "Found a crash report from the last session: " + Path.GetFileName(report));
 

@@ -355,11 +355,11 @@ internal sealed class WorkoutCreatorWindow : Window
         }
         // A trailing star column takes the remaining width and holds the row's controls.
         grid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-        if (controls is FrameworkElement element2)
+        if (controls is FrameworkElement controlsElement)
         {
-            element2.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
-            Grid.SetColumn(element2, cells.Length);
-            grid.Children.Add(element2);
+            controlsElement.HorizontalAlignment = System.Windows.HorizontalAlignment.Right;
+            Grid.SetColumn(controlsElement, cells.Length);
+            grid.Children.Add(controlsElement);
         }
         return grid;
     }
@@ -432,8 +432,8 @@ internal sealed class WorkoutCreatorWindow : Window
             profile.Show(flat, draft.Sport);
             // If any step is measured in distance, the total time is only an estimate, so it gets
             // a ≈ prefix.
-            var metric = flat.Any(step => step.DistanceMeters is not null) ? "≈ " : "";
-            summary.Text = metric + Durations.Format((int)value.Plan.TotalDuration()) + "  ·  " + flat.Length + " STEPS";
+            var approximate = flat.Any(step => step.DistanceMeters is not null) ? "≈ " : "";
+            summary.Text = approximate + Durations.Format((int)value.Plan.TotalDuration()) + "  ·  " + flat.Length + " STEPS";
             // A pending status, such as "Saved to …", takes the place of READY until the next load
             // or save changes it.
             verdict.Text = status.Length == 0 ? "✓ READY" : status.ToUpperInvariant();
@@ -476,12 +476,12 @@ internal sealed class WorkoutCreatorWindow : Window
     {
         // Save writes the plan open now under its current name; a plan renamed in
         // place goes under its new name and the old copy leaves.
-        var manager = PlanLibrary.Directory;
+        var libraryDirectory = PlanLibrary.Directory;
         var invalid = Path.GetInvalidFileNameChars();
         // Characters that are not allowed in file names become hyphens, so "Tempo/Hills" saves as
         // "Tempo-Hills.json". A blank name saves as "Workout.json".
         var stem = new string(draft.Name.Trim().Select(c => invalid.Contains(c) ? '-' : c).ToArray());
-        var target = Path.Combine(manager, (stem.Length == 0 ? "Workout" : stem) + ".json");
+        var target = Path.Combine(libraryDirectory, (stem.Length == 0 ? "Workout" : stem) + ".json");
         // The replace prompt appears only when the target is a different existing file. Saving
         // over the plan open now never asks.
         if (!string.Equals(target, filePath, StringComparison.OrdinalIgnoreCase) && File.Exists(target))
@@ -493,7 +493,7 @@ internal sealed class WorkoutCreatorWindow : Window
         }
         try
         {
-            Directory.CreateDirectory(manager);
+            Directory.CreateDirectory(libraryDirectory);
             File.WriteAllText(target, json, new UTF8Encoding(false));
             // After a rename, the old file is deleted only once the new one is written. If that
             // delete fails, it is logged and the save still counts as done.
@@ -589,26 +589,26 @@ internal sealed class WorkoutCreatorWindow : Window
                 // to 0.45.
                 context.DrawGeometry(Theme.Brush(Intensity(severity), step.Erg || sport == PlanSport.Run ? 0.85 : 0.45), Edge, geometry);
             }
-            // The axis: time runs under the course on a roll that fits the length, and
+            // The axis: time runs under the course at a tick interval that fits the length, and
             // peak effort sits in the top right corner.
-            var roll = total > 7200 ? 900.0 : total > 3600 ? 600.0 : 300.0;
-            var dpi = VisualTreeHelper.GetDpi(this).PixelsPerDip;
+            var tickInterval = total > 7200 ? 900.0 : total > 3600 ? 600.0 : 300.0;
+            var pixelsPerDip = VisualTreeHelper.GetDpi(this).PixelsPerDip;
             // The half-second slack lets a final mark that falls exactly on the total still be
             // drawn, despite floating-point drift.
-            for (double mark = 0; mark <= total + 0.5; mark += roll)
+            for (double mark = 0; mark <= total + 0.5; mark += tickInterval)
             {
-                var label = Label(Durations.Format((int)mark), Theme.InkFaint, dpi);
+                var label = Label(Durations.Format((int)mark), Theme.InkFaint, pixelsPerDip);
                 context.DrawText(label, new Point(X(mark) - label.Width / 2, plot.Bottom + 3));
             }
             // Dividing by 1.15 recovers the true peak. On a run, a larger value means a faster
             // pace, so the peak is labelled as the fastest.
             var peakValue = sport == PlanSport.Bike ? $"{(int)(peak / 1.15)} W PEAK" : Pace(peak / 1.15) + " /MI FASTEST";
-            var summary = Label(peakValue, Theme.InkMuted, dpi);
-            context.DrawText(summary, new Point(plot.Right - 4 - summary.Width, plot.Top + 4));
+            var peakLabel = Label(peakValue, Theme.InkMuted, pixelsPerDip);
+            context.DrawText(peakLabel, new Point(plot.Right - 4 - peakLabel.Width, plot.Top + 4));
         }
 
-        private static FormattedText Label(string text, System.Windows.Media.Brush brush, double dpi) =>
-            new(text, CultureInfo.InvariantCulture, System.Windows.FlowDirection.LeftToRight, new Typeface(Theme.Pixel, System.Windows.FontStyles.Normal, System.Windows.FontWeights.Bold, System.Windows.FontStretches.Normal), 9, brush, dpi);
+        private static FormattedText Label(string text, System.Windows.Media.Brush brush, double pixelsPerDip) =>
+            new(text, CultureInfo.InvariantCulture, System.Windows.FlowDirection.LeftToRight, new Typeface(Theme.Pixel, System.Windows.FontStyles.Normal, System.Windows.FontWeights.Bold, System.Windows.FontStretches.Normal), 9, brush, pixelsPerDip);
 
         /// <summary>
         /// The color bands are below 0.55, below 0.75, below 0.9, and 0.9 or more of the true peak.
@@ -619,6 +619,6 @@ internal sealed class WorkoutCreatorWindow : Window
         /// This turns meters per second into minutes per mile. At 4 m/s, 1609.344 / 4 rounds to 402
         /// s, which shows as 6:42. A value of zero or below shows a dash.
         /// </summary>
-        private static string Pace(double mps) { if (mps <= 0) return "—"; var seconds = (int)Math.Round(1609.344 / mps); return seconds / 60 + ":" + (seconds % 60).ToString("00"); }
+        private static string Pace(double mps) { if (mps <= 0) return "—"; var seconds = (int)Math.Round(Miles.MetersPerMile / mps); return seconds / 60 + ":" + (seconds % 60).ToString("00"); }
     }
 }

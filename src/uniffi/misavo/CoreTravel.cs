@@ -69,22 +69,22 @@ internal class LandscapeTravel : ILandscapeTravel, IDisposable {
     /// </summary>
     private void IncrementCallCounter()
     {
-        long n;
-        long c;
+        long newCount;
+        long oldCount;
         do
         {
-            c = Interlocked.Read(ref _callCounter);
-            if (c == 0)
+            oldCount = Interlocked.Read(ref _callCounter);
+            if (oldCount == 0)
             {
                 throw new ObjectDisposedException(String.Format("'{0}' object has already been destroyed", GetType().Name));
             }
-            if (c == long.MaxValue)
+            if (oldCount == long.MaxValue)
             {
                 throw new OverflowException(String.Format("'{0}' call counter would overflow", GetType().Name));
             }
-            n = c + 1;
+            newCount = oldCount + 1;
         }
-        while (Interlocked.CompareExchange(ref _callCounter, n, c) != c);
+        while (Interlocked.CompareExchange(ref _callCounter, newCount, oldCount) != oldCount);
     }
 
     private void DecrementCallCounter()

@@ -97,8 +97,7 @@ internal class UsageLog : IUsageLog, IDisposable
 
     private void DecrementCallCounter()
     {
-        var count = Interlocked.Decrement(ref _callCounter);
-        if (count == 0)
+        if (Interlocked.Decrement(ref _callCounter) == 0)
         {
             FreeRustArcPtr();
         }
